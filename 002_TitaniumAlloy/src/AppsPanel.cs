@@ -163,7 +163,7 @@ namespace TitaniumAlloy
         /// </summary>
         protected override void UpdateDataSource()
         {
-            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string sysDirectory = Common.GetSpecialFolder(Common.SpecialFolders.CSIDL_WINDOWS);
 
             RegistryKey rkey = null;
@@ -203,9 +203,9 @@ namespace TitaniumAlloy
                 {
                     rkeyio = rkey.CreateSubKey("FavAppsInstructionPage");
                     rkeyio.SetValue("Instruction", Resources.FavAppsInstruction);
-                    rkeyio.SetValue(Common.ActionURL, Assembly.GetExecutingAssembly().GetName().CodeBase);
+                    rkeyio.SetValue(Common.ActionURL, Assembly.GetExecutingAssembly().Location);
                     rkeyio.SetValue(Common.SK2Text, Resources.EditMenuItem);
-                    rkeyio.SetValue(Common.SK2URL, Assembly.GetExecutingAssembly().GetName().CodeBase);
+                    rkeyio.SetValue(Common.SK2URL, Assembly.GetExecutingAssembly().Location);
                     rkeyio.Close();
                 }
 
@@ -295,9 +295,9 @@ namespace TitaniumAlloy
                     //Add recentAppsInstructionPage Section
                     rkeyio = rkey.CreateSubKey("RecentAppsInstructionPage");
                     rkeyio.SetValue("Instruction", Resources.RecentAppsInstruction);
-                    rkeyio.SetValue(Common.ActionURL, Assembly.GetExecutingAssembly().GetName().CodeBase + ";restart");
+                    rkeyio.SetValue(Common.ActionURL, Assembly.GetExecutingAssembly().Location + ";restart");
                     rkeyio.SetValue(Common.SK2Text, Resources.Restart);
-                    rkeyio.SetValue(Common.SK2URL, Assembly.GetExecutingAssembly().GetName().CodeBase + ";restart");
+                    rkeyio.SetValue(Common.SK2URL, Assembly.GetExecutingAssembly().Location + ";restart");
                     rkeyio.Close();
                 }
 
@@ -364,7 +364,7 @@ namespace TitaniumAlloy
         {
             base.InitializeLayouts();
 
-            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             for (int i = 0; i < 10; i++)
             {
                 if (File.Exists(Path.Combine(baseDirectory, "CPR" + Path.DirectorySeparatorChar + "TAApps" + i.ToString() + ".cpr")))

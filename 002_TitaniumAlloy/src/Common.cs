@@ -15,6 +15,12 @@ namespace TitaniumAlloy
         private const int MAX_PATH = 260;
 
         /// <summary>
+        /// GetDeviceCaps index of the screen's vertical DPI, and the DPI of a standard screen.
+        /// </summary>
+        public const int LOGPIXELSY = 90;
+        public const int STANDARD_DPI = 96;
+
+        /// <summary>
         /// Negative indexes select the style words for GetWindowLong and SetWindowLong.
         /// </summary>
         private const int GWL_STYLE = -16;
@@ -529,5 +535,16 @@ namespace TitaniumAlloy
         IntPtr hMenu, //Handle to a menu that will be associated with the plug-in view window.
         IntPtr hInstance, //Handle to the module instance to be associated with the window.
         IntPtr lpParam); //Pointer to a value to be passed to the window through the CREATESTRUCT structure 
+    }
+
+    /// <summary>
+    /// Index of each bundled panel in Common.TitaniumAlloyPluginNames.
+    /// </summary>
+    enum PluginsIndex
+    {
+        Search,
+        Contacts,
+        Weather,
+        Apps
     }
 }

@@ -201,15 +201,15 @@ namespace TitaniumAlloy
 			else if (!contact.CompanyName.Equals(string.Empty))
 			{
 				name = string.Format(Resources.NameAndCompanyFormat,
-					new object[] { contact.FirstName,
-					contact.MiddleName, contact.LastName,
+					new object[] { contact.FirstName + " " +
+					contact.MiddleName + " " + contact.LastName,
 					contact.CompanyName }).Trim();
 			}
 			else
 			{
 				name = string.Format(
 					Resources.NameFormat,
-					contact.FirstName,
+					contact.FirstName + " " +
 					contact.MiddleName,
 					contact.LastName).Trim();
 			}
@@ -282,7 +282,7 @@ namespace TitaniumAlloy
 		{
 			string strExeFile =
 				Path.GetDirectoryName(
-					Assembly.GetExecutingAssembly().GetName().CodeBase);
+					Assembly.GetExecutingAssembly().Location);
 			string contactImagePath = GetContactImage();
 			// Files are numbered from 0 (contact0.png), while registry keys are numbered from 1
 			// (Page1).
@@ -441,7 +441,7 @@ namespace TitaniumAlloy
 		{
 			base.InitializeLayouts();
 			string strExeFile = Path.GetDirectoryName(
-				Assembly.GetExecutingAssembly().GetName().CodeBase);
+				Assembly.GetExecutingAssembly().Location);
 			// Layout slots 0 to 9 come from CPR\TAContacts{i}.cpr next to the assembly. A missing
 			// file keeps whatever base.InitializeLayouts set for that slot.
 			for (int i = 0;

@@ -17,7 +17,7 @@ namespace TitaniumAlloy
             this.itemId = id;
             this.phone = phone;
 
-            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             // Actions are the executable path and arguments separated by ";", e.g.
             // "...\TitaniumAlloy.exe;TAContacts1 <phone>".
             clickAction = Path.Combine(baseDirectory, "TitaniumAlloy.exe") + ";TAContacts2 " + id;

@@ -318,7 +318,7 @@ namespace TitaniumAlloy
         private void Initialize()
         {
             string codebase = Path.GetDirectoryName(
-                Assembly.GetExecutingAssembly().GetName().CodeBase);
+                Assembly.GetExecutingAssembly().Location);
             TextWriterTraceListener twt = new TextWriterTraceListener(
                 Path.Combine(codebase, "ta.log"));
 

@@ -350,7 +350,7 @@ namespace TitaniumAlloy
             // don't move the list against each other.
             if (!inAnimation)
             {
-                if (e.Msg.Msg == WindowsMessages.WM_VSCROLL)
+                if (e.Msg.Msg == MsgInterceptWindow.WM_VSCROLL)
                 {
                     int pos = scrollPos;
 

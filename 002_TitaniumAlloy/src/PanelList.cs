@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using TitaniumAlloyPlugin;
 
-using WindowsMobile.Samples.Touch;
 
 namespace TitaniumAlloy
 {

@@ -129,7 +129,7 @@ namespace TitaniumAlloy
                         }
                         catch
                         {
-                            MessageBox.Show(Properties.Resources.ContactDeleted);
+                            MessageBox.Show(Resources.ContactDeleted);
                         }
                     }
                 }
@@ -144,17 +144,17 @@ namespace TitaniumAlloy
                     }
                     catch
                     {
-                        MessageBox.Show(Properties.Resources.FailedToUpdateWeatherData);
+                        MessageBox.Show(Resources.FailedToUpdateWeatherData);
                     }
                 }
                 else if(args[0].Equals("restart"))
                 {
-                    DialogResult result = MessageBox.Show(Properties.Resources.RestartPrompt, Properties.Resources.Confirmation, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+                    DialogResult result = MessageBox.Show(Resources.RestartPrompt, Resources.Confirmation, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
                     if (result == DialogResult.Yes)
                     {
-                        string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+                        string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                         Process p = new Process();
-                        p.StartInfo = new ProcessStartInfo(Path.Combine(path, "TARecordExecution.exe"), Assembly.GetExecutingAssembly().GetName().CodeBase);
+                        p.StartInfo = new ProcessStartInfo(Path.Combine(path, "TARecordExecution.exe"), Assembly.GetExecutingAssembly().Location);
                         p.Start();
                         // 12 checks 500 ms apart give at most 6 seconds; the reboot goes ahead
                         // even if the helper is still running.

@@ -85,7 +85,7 @@ namespace TitaniumAlloy {
         
         private void DoSearch(string query) {
             // Every "%s" in the URL is replaced. The query is trimmed before encoding.
-            string url = this.searchURL.Replace("%s", HttpUtility.UrlEncode(query.Trim()));
+            string url = this.searchURL.Replace("%s", System.Web.HttpUtility.UrlEncode(query.Trim()));
             System.Diagnostics.Process.Start(":MSPIE", url);
         }
         

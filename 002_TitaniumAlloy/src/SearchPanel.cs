@@ -115,7 +115,7 @@ namespace TitaniumAlloy
 
         private string GetSearchImage()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             string imageName;
             // Only a GetDeviceCaps result of exactly 96 selects the smaller image; any other value
@@ -155,7 +155,7 @@ namespace TitaniumAlloy
 
         protected override void UpdateDataSource()
         {
-            string inpath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string inpath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             // Base state is written first. Exceptions here are not caught; the finally only closes
             // the key.
@@ -204,7 +204,7 @@ namespace TitaniumAlloy
         {
             base.InitializeLayouts();
 
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             for (int i = 0; i < 10; i++)
             {
                 if (File.Exists(Path.Combine(path, "CPR" + Path.DirectorySeparatorChar + "TASearch" + i + ".cpr")))

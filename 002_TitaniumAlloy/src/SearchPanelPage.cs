@@ -19,7 +19,7 @@ namespace TitaniumAlloy
             this.searchImage = searchImage;
 
             string codeBase = System.IO.Path.GetDirectoryName(
-                System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+                System.Reflection.Assembly.GetExecutingAssembly().Location);
 
 			this.clickAction = System.IO.Path.Combine(codeBase, "TitaniumAlloy.exe");
             this.softKeyText = Resources.Search;

@@ -118,9 +118,9 @@ namespace TitaniumAlloy
 
         private void InitializeText()
         {
-            this.menuItem1.Text = Properties.Resources.SaveMenuItem;
-            this.menuItem2.Text = Properties.Resources.AddMenuItem;
-            this.label1.Text = Properties.Resources.TAAppsEditFormInstruction;
+            this.menuItem1.Text = Resources.SaveMenuItem;
+            this.menuItem2.Text = Resources.AddMenuItem;
+            this.label1.Text = Resources.TAAppsEditFormInstruction;
         }
 
         private void InitializePanelList()
@@ -140,18 +140,18 @@ namespace TitaniumAlloy
             // choose the delete icons by the vertical DPI (LOGPIXELSY)
             if (Common.GetDeviceCaps(IntPtr.Zero, 90) == 96)
             {
-                appsList.DeleteIcon = Properties.Resources.Delete_96;
-                appsList.DeleteHighlightIcon = Properties.Resources.DeleteHighlight_96;
+                appsList.DeleteIcon = Resources.Delete_96;
+                appsList.DeleteHighlightIcon = Resources.DeleteHighlight_96;
             }
             else if (Common.GetDeviceCaps(IntPtr.Zero, 90) == 192)
             {
-                appsList.DeleteIcon = Properties.Resources.Delete_192;
-                appsList.DeleteHighlightIcon = Properties.Resources.DeleteHighlight_192;
+                appsList.DeleteIcon = Resources.Delete_192;
+                appsList.DeleteHighlightIcon = Resources.DeleteHighlight_192;
             }
             else
             {
-                appsList.DeleteIcon = Properties.Resources.Delete_128;
-                appsList.DeleteHighlightIcon = Properties.Resources.DeleteHighlight_128;
+                appsList.DeleteIcon = Resources.Delete_128;
+                appsList.DeleteHighlightIcon = Resources.DeleteHighlight_128;
             }
 
             this.Controls.Add(appsList);
@@ -171,7 +171,7 @@ namespace TitaniumAlloy
         {
             // Taps to the right of twice the delete icon width are treated as list taps; taps to
             // the left may hit a delete icon.
-            if (e.X > Properties.Resources.Delete_192.Width * 2)
+            if (e.X > Resources.Delete_192.Width * 2)
             {
                 this.appsList.HandleMouseDown(e.X, e.Y, true);
                 return;

@@ -181,7 +181,7 @@ namespace TitaniumAlloy
 
             if (refreshRate != int.MaxValue)
             {
-                Common.ScheduleApp(Assembly.GetExecutingAssembly().GetName().CodeBase, refreshRate);
+                Common.ScheduleApp(Assembly.GetExecutingAssembly().Location, refreshRate);
             }
         }
 
@@ -290,7 +290,7 @@ namespace TitaniumAlloy
         //  The underlying registry structure of weatherPlugin
         protected override void UpdateDataSource()
         {
-            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             base.UpdateDataSource();
 
@@ -324,7 +324,7 @@ namespace TitaniumAlloy
                 rkeyconfig.SetValue("unit", unit);    //  Used in Editing Form
                 rkeyconfig.SetValue("refreshrate", refreshRate);
 
-                Common.ScheduleApp(Assembly.GetExecutingAssembly().GetName().CodeBase, refreshRate);
+                Common.ScheduleApp(Assembly.GetExecutingAssembly().Location, refreshRate);
             
                 // Only the empty default page exists: Page1 gets the instruction text, data values
                 // are cleared, and a retry is scheduled with 30 replacing the refresh rate
@@ -345,7 +345,7 @@ namespace TitaniumAlloy
                         rkeyio.DeleteValue("Description", false);
                         rkeyio.DeleteValue("DayOfWeek", false);
                         rkeyio.DeleteValue("ConditionCode", false);
-                        Common.ScheduleApp(Assembly.GetExecutingAssembly().GetName().CodeBase, 30);
+                        Common.ScheduleApp(Assembly.GetExecutingAssembly().Location, 30);
                         return;
                     }
                     finally
@@ -412,7 +412,7 @@ namespace TitaniumAlloy
         {
             base.InitializeLayouts();
 
-            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             for (int i = 0; i < 10; i++)
             {
 

@@ -1,0 +1,135 @@
+// Stand-in for the phone's Microsoft.WindowsMobile.PocketOutlook library: contacts read from the
+// device's contact store, \windows\contacts.xml, whose <Contact> elements carry ItemId, the name
+// fields, an optional Picture file (beside the store) and the phone numbers as attributes.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace Microsoft.WindowsMobile.PocketOutlook
+{
+    public enum ContactProperty
+    {
+        All,
+        AssistantTelephoneNumber,
+        Business2TelephoneNumber,
+        BusinessTelephoneNumber,
+        CarTelephoneNumber,
+        CompanyTelephoneNumber,
+        Home2TelephoneNumber,
+        HomeTelephoneNumber,
+        MobileTelephoneNumber,
+        PagerTelephoneNumber,
+        RadioTelephoneNumber
+    }
+
+    public class ItemId
+    {
+        readonly int id;
+
+        public ItemId(int id)
+        {
+            this.id = id;
+        }
+
+        public override string ToString()
+        {
+            return id.ToString();
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ItemId && ((ItemId)obj).id == id;
+        }
+
+        public override int GetHashCode()
+        {
+            return id;
+        }
+    }
+
+    public class Contact
+    {
+        public static readonly string StorePath = "/windows/contacts.xml";
+
+        readonly XmlElement entry;
+        Bitmap picture;
+
+        public Contact(ItemId itemId)
+        {
+            foreach (XmlElement e in Load())
+            {
+                if (e.GetAttribute("ItemId") == itemId.ToString())
+                {
+                    entry = e;
+                    ItemId = itemId;
+                    return;
+                }
+            }
+            throw new ArgumentException("No contact with ItemId " + itemId);
+        }
+
+        internal static List<XmlElement> Load()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(StorePath);
+            List<XmlElement> list = new List<XmlElement>();
+            foreach (XmlElement e in doc.DocumentElement.GetElementsByTagName("Contact"))
+            {
+                list.Add(e);
+            }
+            return list;
+        }
+
+        public ItemId ItemId { get; private set; }
+        public string FirstName { get { return entry.GetAttribute("FirstName"); } }
+        public string MiddleName { get { return entry.GetAttribute("MiddleName"); } }
+        public string LastName { get { return entry.GetAttribute("LastName"); } }
+        public string CompanyName { get { return entry.GetAttribute("CompanyName"); } }
+
+        public Bitmap Picture
+        {
+            get
+            {
+                if (picture == null && entry.GetAttribute("Picture").Length > 0)
+                {
+                    picture = new Bitmap(Path.Combine(Path.GetDirectoryName(StorePath), entry.GetAttribute("Picture")));
+                }
+                return picture;
+            }
+        }
+
+        /// <summary>The value of one phone property, empty when the contact has none.</summary>
+        internal string this[ContactProperty property]
+        {
+            get { return entry.GetAttribute(property.ToString()); }
+        }
+
+        internal string FileAs
+        {
+            get { return (FirstName + " " + LastName).Trim().Length > 0 ? (FirstName + " " + LastName).Trim() : CompanyName; }
+        }
+
+        /// <summary>Shows the contact's card: its name, company and numbers.</summary>
+        public void ShowDialog()
+        {
+            ListBox card = new ListBox();
+            card.Dock = DockStyle.Fill;
+            card.Items.Add(FileAs);
+            if (CompanyName.Length > 0) card.Items.Add(CompanyName);
+            foreach (ContactProperty p in Enum.GetValues(typeof(ContactProperty)))
+            {
+                if (p != ContactProperty.All && this[p].Length > 0) card.Items.Add(p + ": " + this[p]);
+            }
+            using (Form form = new Form())
+            {
+                form.Text = FileAs;
+                form.ClientSize = new Size(480, 536);
+                form.Controls.Add(card);
+                form.ShowDialog();
+            }
+        }
+    }
+}
