@@ -458,6 +458,19 @@ namespace TitaniumAlloy
 
             base.OnKeyDown(e);
         }
+        /// <summary>
+        /// The constructor makes the handle before the list has a parent; under Mono that window
+        /// stays on a hidden parking window, so it is made again under the new parent.
+        /// </summary>
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            if (Parent != null && IsHandleCreated && Parent.Handle != IntPtr.Zero)
+            {
+                RecreateHandle();
+            }
+        }
+
 
         /// <summary>
         /// The back buffer must match the control size, so it is replaced on every resize and the

@@ -51,7 +51,7 @@ namespace TitaniumAlloy
         /// Filled from BackColor once, in the constructor, and used to clear the whole buffer on
         /// each paint.
         /// </summary>
-        private SolidBrush BACK_BRUSH;
+        private SolidBrush BACK_BRUSH = new SolidBrush(SystemColors.Control);
 
         //Defines the fonts styles of text
         private FontStyle fontStyle;
