@@ -20,7 +20,7 @@ namespace TitaniumAlloy
         private static readonly SolidBrush NORMAL_BRUSH = new SolidBrush(SystemColors.WindowText);
         private static readonly SolidBrush SELECTED_BRUSH = new SolidBrush(SystemColors.HighlightText);
 
-        private SolidBrush BACK_BRUSH;
+        private SolidBrush BACK_BRUSH = new SolidBrush(SystemColors.Control);
         private FontStyle fontStyle;
         private bool ignoreMouseUp;
         private Rectangle imageRect;

@@ -22,7 +22,7 @@ namespace TitaniumAlloy
         readonly static SolidBrush HIGHLIGHT_BRUSH = new SolidBrush(SystemColors.Highlight);
         readonly static SolidBrush NORMAL_BRUSH = new SolidBrush(SystemColors.WindowText);
         readonly static SolidBrush SELECTED_BRUSH = new SolidBrush(SystemColors.HighlightText);
-        readonly SolidBrush BACK_BRUSH;
+        readonly SolidBrush BACK_BRUSH = new SolidBrush(SystemColors.Control);
         Rectangle imageRect;
         bool ignoreMouseUp;
 
