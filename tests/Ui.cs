@@ -128,13 +128,14 @@ namespace Tests
             };
         }
 
-        /// <summary>A step that runs once a form of that type is open.</summary>
+        /// <summary>A step that runs once a form of that type is open, with no other form over it.</summary>
         public static Func<bool> When(string typeName, Action<Form> action)
         {
             return delegate
             {
                 Form form = Open(typeName);
-                if (form == null) return false;
+                List<Form> open = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
+                if (form == null || open[open.Count - 1] != form) return false;
                 action(form);
                 return true;
             };
@@ -179,6 +180,7 @@ namespace Tests
                         return;
                     }
                     int step = next++;
+                    System.IO.File.AppendAllText("/tmp/dbg.log", step + ":" + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + f.Visible + f.Text)) + "\n");
                     arm();
                     try
                     {

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using TitaniumAlloy;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The built-in panels' editors, shown as the organizer shows them, and what saving them writes.</summary>
+    public class EditorTests
+    {
+        const string CHome = @"HKEY_LOCAL_MACHINE\Software\Microsoft\CHome";
+
+        public EditorTests()
+        {
+            Device.Reset();
+        }
+
+        static PanelList List(Form form, string name)
+        {
+            return Ui.Field<PanelList>(form, name);
+        }
+
+        static List<string> Names(PanelList list)
+        {
+            List<string> names = new List<string>();
+            foreach (ListItem item in list.Items) names.Add(item.Name);
+            return names;
+        }
+
+        static void Show(Form form, Action done)
+        {
+            Common.ShowForm(new Form(), form);
+            done();
+        }
+
+        static Action<Form> Provider(string name, string url)
+        {
+            return f =>
+            {
+                Ui.Field<TextBox>(f, "textBox1").Text = name;
+                Ui.Field<TextBox>(f, "textBox2").Text = url;
+                Ui.Menu(f, "saveMenuItem");
+            };
+        }
+
+        /// <summary>Picks the entry holding that text in the phone's chooser dialog and taps OK.</summary>
+        static Func<bool> Choose(string text)
+        {
+            return Ui.When("Form", f =>
+            {
+                ListBox list = null;
+                foreach (Control c in f.Controls) if (c is ListBox) list = (ListBox)c;
+                for (int i = 0; i < list.Items.Count; i++) if (list.Items[i].ToString().Contains(text)) list.SelectedIndex = i;
+                foreach (Control c in f.Controls) if (c is Button) ((Button)c).PerformClick();
+            });
+        }
+
+        [Fact]
+        public void Search_AddEditExcludeResetRemove_SavesTASearchActions()
+        {
+            string providers = CHome + @"\TASearch\SearchProviders";
+            Registry.SetValue(providers, "Web", "http://search.example/?q=%s");
+            SearchPanel panel = new SearchPanel();
+            panel.Initialize();
+            List<string> afterExclude = null, afterReset = null;
+            Show(panel.GetAddForm(), Ui.Script(
+                Ui.When("TASearchEditForm", f => Ui.Menu(f, "menuItem4")),
+                Ui.When("TASearchEditProviderForm", Provider(" ", "http://blank.example/")),
+                Ui.When("TASearchEditForm", f => Ui.Menu(f, "menuItem4")),
+                Ui.When("TASearchEditProviderForm", Provider("Wiki", "http://wiki.example/?s=%s")),
+                Ui.When("TASearchEditForm", f => { List(f, "panelList1").SelectedIndex = Names(List(f, "panelList1")).IndexOf("Wiki"); Ui.Menu(f, "menuItem5"); }),
+                Ui.When("TASearchEditProviderForm", Provider("Wiki", "http://wiki.example/w?search=%s")),
+                Ui.When("TASearchEditForm", f => Ui.Press(List(f, "panelList1"), 5, 10)),
+                Ui.Answer("Yes"),
+                Ui.When("TASearchEditForm", f => { afterExclude = Names(List(f, "panelList1")); Ui.Menu(f, "menuItem3"); afterReset = Names(List(f, "panelList1")); }),
+                Ui.When("TASearchEditForm", f => { List(f, "panelList1").SelectedIndex = Names(List(f, "panelList1")).IndexOf("Web"); Ui.Menu(f, "menuItem6"); }),
+                Ui.Answer("Yes"),
+                Ui.When("TASearchEditForm", f => Ui.Menu(f, "menuItem1"))));
+
+            Assert.Single(afterExclude);
+            Assert.Equal(2, afterReset.Count);
+            Assert.Null(Registry.GetValue(providers, " ", null));
+            Assert.Null(Registry.GetValue(providers, "Web", null));
+            Assert.Equal("http://wiki.example/w?search=%s", Registry.GetValue(providers, "Wiki", ""));
+            panel.Save(true);
+            Assert.Equal("Page1;", Registry.GetValue(CHome + @"\TASearch", "Pages", ""));
+            Assert.EndsWith("TitaniumAlloy.exe;TASearch Wiki http://wiki.example/w?search=%s", (string)Registry.GetValue(CHome + @"\TASearch\Page1", "ActionURL", ""));
+        }
+    
+        [Fact]
+        public void Contacts_AddByContactThenNumber_Remove_SavesCallPagesAndPictures()
+        {
+            ContactsPanel panel = new ContactsPanel();
+            panel.Initialize();
+            Show(panel.GetEditForm(), Ui.Script(
+                Ui.When("TAContactsEditForm", f => Ui.Menu(f, "addMenuItem")),
+                Choose("Rossi"),
+                Choose("MobileTelephoneNumber"),
+                Ui.When("TAContactsEditForm", f => Ui.Menu(f, "addMenuItem")),
+                Choose("Taxi"),
+                Choose("CompanyTelephoneNumber"),
+                Ui.When("TAContactsEditForm", f => Ui.Menu(f, "addMenuItem")),
+                Choose("Smith"),
+                Choose("BusinessTelephoneNumber"),
+                Ui.When("TAContactsEditForm", f => Ui.Press(List(f, "contactsList"), 5, 10 + 2 * (int)typeof(PanelList).GetProperty("ItemHeight", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(List(f, "contactsList"), null))),
+                Ui.Answer("Yes"),
+                Ui.When("TAContactsEditForm", f => Ui.Menu(f, "saveMenuItem"))));
+
+            panel.Save(true);
+            Assert.Equal("Page1;Page2;", Registry.GetValue(CHome + @"\TAContacts", "Pages", ""));
+            string page1 = CHome + @"\TAContacts\Page1", page2 = CHome + @"\TAContacts\Page2";
+            Assert.Equal("Anna Rossi Mobile", Registry.GetValue(page1, "DisplayText", ""));
+            Assert.Equal(Resources.Call, Registry.GetValue(page1, "SK2Text", ""));
+            Assert.EndsWith("TitaniumAlloy.exe;TAContacts1 +39 333 1234567", (string)Registry.GetValue(page1, "SK2URL", ""));
+            Assert.EndsWith("TitaniumAlloy.exe;TAContacts2 101", (string)Registry.GetValue(page1, "ActionURL", ""));
+            byte[] png = File.ReadAllBytes((string)Registry.GetValue(page1, "ContactImage", ""));
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { png[0], png[1], png[2], png[3] });
+            Assert.Equal("/windows/start_icon_contacts.png", Registry.GetValue(page2, "ContactImage", ""));
+        }
+    }
+}
