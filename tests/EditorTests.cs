@@ -120,5 +120,56 @@ namespace Tests
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { png[0], png[1], png[2], png[3] });
             Assert.Equal("/windows/start_icon_contacts.png", Registry.GetValue(page2, "ContactImage", ""));
         }
+    
+        [Fact]
+        public void Weather_FindACity_UnknownNameSaysNotFound_UnitAndRateSaved()
+        {
+            WeatherPanel panel = new WeatherPanel();
+            panel.Initialize();
+            string notFound = null, location = null;
+            Action<Form> find = f => { Ui.Field<TextBox>(f, "textBox1").Text = f.Tag as string; Ui.Tap(Ui.Field<Button>(f, "button1")); };
+            Show(panel.GetEditForm(), Ui.Script(
+                Ui.When("TAWeatherEditForm", f => { f.Tag = "atlantis"; find(f); }),
+                () =>
+                {
+                    Form f = Ui.Open("TAWeatherFindCityForm");
+                    if (f == null || Ui.Field<Label>(f, "label1").Text != Resources.WeatherPanelFindCityCityNotFound) return false;
+                    notFound = Ui.Field<Label>(f, "label1").Text;
+                    Ui.Menu(f, "menuItem2");
+                    return true;
+                },
+                Ui.When("TAWeatherEditForm", f => { f.Tag = "PORTLAND"; find(f); }),
+                () =>
+                {
+                    Form f = Ui.Open("TAWeatherFindCityForm");
+                    if (f == null || !Ui.Field<PanelList>(f, "cityList").Visible) return false;
+                    PanelList cities = Ui.Field<PanelList>(f, "cityList");
+                    Assert.Equal(2, cities.Items.Count);
+                    cities.SelectedIndex = cities.Items[0].Name == "Portland, OR" ? 0 : 1;
+                    Ui.Menu(f, "menuItem1");
+                    return true;
+                },
+                Ui.When("TAWeatherEditForm", f =>
+                {
+                    location = Ui.Field<Label>(f, "label1").Text;
+                    Ui.Tap(Ui.Field<CheckBox>(f, "checkBox1"));
+                    Ui.Field<ComboBox>(f, "comboBox1").SelectedIndex = 2;
+                    Ui.Menu(f, "menuItem1");
+                })));
+
+            Assert.Equal(Resources.WeatherPanelFindCityCityNotFound, notFound);
+            Assert.Equal(Resources.LocationLabel + " Portland, OR", location);
+            panel.Save(true);
+            string weather = CHome + @"\TAWeather";
+            Assert.Equal("wc:USOR0275", Registry.GetValue(weather, "location", ""));
+            Assert.Equal("C", Registry.GetValue(weather, "unit", ""));
+            Assert.Equal(7200, Registry.GetValue(weather, "refreshrate", 0));
+            Assert.Equal(Resources.UpdateWeatherInstruction, Registry.GetValue(weather + @"\Page1", "Instruction", ""));
+            Assert.Contains("CeRunAppAtTime", Device.Log("os.log"));
+
+            panel.UpdateWeather();
+            Assert.Equal("Page1;Page2;Page3;Page4;Page5;", Registry.GetValue(weather, "Pages", ""));
+            Assert.Equal("6° cloudy", Registry.GetValue(weather + @"\CondensedPage", "PluginLabel", ""));
+        }
     }
 }
