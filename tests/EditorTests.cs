@@ -30,6 +30,15 @@ namespace Tests
             return names;
         }
 
+        /// <summary>Taps the delete zone of the row that shows that item.</summary>
+        static void TapDelete(PanelList list, int index)
+        {
+            System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+            int top = (int)typeof(PanelList).GetProperty("TopItem", any).GetValue(list, null);
+            int height = (int)typeof(PanelList).GetProperty("ItemHeight", any).GetValue(list, null);
+            Ui.Press(list, 5, (index - top) * height + 10);
+        }
+
         static void Show(Form form, Action done)
         {
             Common.ShowForm(new Form(), form);
@@ -105,7 +114,7 @@ namespace Tests
                 Ui.When("TAContactsEditForm", f => Ui.Menu(f, "addMenuItem")),
                 Choose("Smith"),
                 Choose("BusinessTelephoneNumber"),
-                Ui.When("TAContactsEditForm", f => Ui.Press(List(f, "contactsList"), 5, 10 + 2 * (int)typeof(PanelList).GetProperty("ItemHeight", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(List(f, "contactsList"), null))),
+                Ui.When("TAContactsEditForm", f => TapDelete(List(f, "contactsList"), 2)),
                 Ui.Answer("Yes"),
                 Ui.When("TAContactsEditForm", f => Ui.Menu(f, "saveMenuItem"))));
 
@@ -170,6 +179,57 @@ namespace Tests
             panel.UpdateWeather();
             Assert.Equal("Page1;Page2;Page3;Page4;Page5;", Registry.GetValue(weather, "Pages", ""));
             Assert.Equal("6° cloudy", Registry.GetValue(weather + @"\CondensedPage", "PluginLabel", ""));
+        }
+    
+        [Fact]
+        public void Apps_PickSortedProgramsUpToEight_Remove_SavesPagesWithIcons()
+        {
+            string programs = "/windows/Start Menu/Programs/";
+            for (int i = 1; i <= 5; i++)
+            {
+                File.WriteAllText(programs + "Game" + i + ".lnk", "17#\"/windows/solitaire.exe\"");
+                Registry.LocalMachine.CreateSubKey(@"Security\Shell\StartInfo\Start\Game" + i + ".lnk").Close();
+            }
+            AppsPanel panel = new AppsPanel();
+            panel.Initialize();
+            List<string> offered = null;
+            Func<bool> pick = Ui.When("TAAppsEditForm", f => Ui.Menu(f, "menuItem2"));
+            Func<string, Func<bool>> choose = name => Ui.When("TAAppsSelectAppForm", f =>
+            {
+                PanelList list = List(f, "appsList");
+                if (offered == null) offered = Names(list);
+                list.SelectedIndex = Names(list).IndexOf(name);
+                Ui.Menu(f, "menuItem1");
+            });
+            bool full = false, freed = false;
+            List<Func<bool>> steps = new List<Func<bool>>();
+            foreach (string name in new[] { "Notes", "Calculator", "Game1", "Game2", "Game3", "Game4", "Game5", "Solitaire" })
+            {
+                steps.Add(pick);
+                steps.Add(choose(name));
+            }
+            steps.Add(Ui.When("TAAppsEditForm", f =>
+            {
+                full = !Ui.Field<MenuItem>(f, "menuItem2").Enabled;
+                TapDelete(List(f, "appsList"), 2);
+                freed = Ui.Field<MenuItem>(f, "menuItem2").Enabled;
+                Ui.Menu(f, "menuItem1");
+            }));
+            Show(panel.GetEditForm(), Ui.Script(steps.ToArray()));
+
+            Assert.Equal(new[] { "Calculator", "Game1", "Game2", "Game3", "Game4", "Game5", "Notes", "Solitaire", "Tasks" }, offered);
+            Assert.True(full);
+            Assert.True(freed);
+            panel.Save(true);
+            string apps = CHome + @"\TAApps";
+            Assert.Equal("FavAppsPage1;FavAppsPage2;", Registry.GetValue(apps, "FavAppsPages", ""));
+            Assert.Equal(programs + "Notes.lnk", Registry.GetValue(apps + @"\FavAppsPage1", "ProgramURL1", ""));
+            Assert.Equal(programs + "Game2.lnk", Registry.GetValue(apps + @"\FavAppsPage1", "ProgramURL3", ""));
+            Assert.Equal("/windows/calc.exe,-101", Registry.GetValue(apps + @"\FavAppsPage1", "ProgramIcon2", ""));
+            byte[] png = File.ReadAllBytes((string)Registry.GetValue(apps + @"\FavAppsPage1", "ProgramIcon1", ""));
+            Assert.Equal((byte)'P', png[1]);
+            Assert.Equal(programs + "Solitaire.lnk", Registry.GetValue(apps + @"\FavAppsPage2", "ProgramURL3", ""));
+            Assert.Null(Registry.GetValue(apps + @"\FavAppsPage2", "ProgramURL4", null));
         }
     }
 }

@@ -180,7 +180,6 @@ namespace Tests
                         return;
                     }
                     int step = next++;
-                    System.IO.File.AppendAllText("/tmp/dbg.log", step + ":" + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + f.Visible + f.Text)) + "\n");
                     arm();
                     try
                     {
