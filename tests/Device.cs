@@ -21,13 +21,12 @@ namespace Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Root + "-registry");
             Environment.SetEnvironmentVariable("PATH", Repo + "/stubs/device/bin:" + Environment.GetEnvironmentVariable("PATH"));
             // The weather service stand-in answers as the HTTP proxy, as the start command sets it.
-            Process weather = Process.Start(new ProcessStartInfo("mono", "\"" + Repo + "/stubs/WeatherService/bin/Debug/net48/WeatherService.exe\"")
+            Process weather = Process.Start(new ProcessStartInfo("mono", "\"" + Repo + "/stubs/WeatherService/bin/Debug/net48/WeatherService.exe\" 0 " + Process.GetCurrentProcess().Id)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + weather.StandardOutput.ReadLine().Trim() + "/");
-            AppDomain.CurrentDomain.ProcessExit += delegate { weather.Kill(); };
         }
 
         public static void Reset()

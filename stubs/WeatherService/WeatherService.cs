@@ -4,8 +4,9 @@
 // weather and the forecast for today and four days, dated from today, for wealocations in the
 // degree type weadegreetype. The cities come from cities.xml beside this program.
 //
-//   mono WeatherService.exe [port]     listens on 127.0.0.1 (port 0 or none: a free one) and
-//                                      prints the port it took on its first line
+//   mono WeatherService.exe [port [pid]]   listens on 127.0.0.1 (port 0 or none: a free one),
+//                                          prints the port it took on its first line, and ends
+//                                          when process pid (the one that started it) has ended
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +29,18 @@ namespace WeatherService
             listener.Start();
             Console.WriteLine(((IPEndPoint)listener.LocalEndpoint).Port);
             Console.Out.Flush();
+            if (args.Length > 1)
+            {
+                int parent = int.Parse(args[1]);
+                new System.Threading.Thread(delegate ()
+                {
+                    while (true)
+                    {
+                        System.Threading.Thread.Sleep(1000);
+                        if (!Directory.Exists("/proc/" + parent)) Environment.Exit(0);
+                    }
+                }) { IsBackground = true }.Start();
+            }
             while (true)
             {
                 using (TcpClient client = listener.AcceptTcpClient())
