@@ -13,6 +13,7 @@ namespace Tests
     static class Device
     {
         public static readonly string Repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Device).Assembly.Location), "../../../.."));
+        public const string CHome = @"HKEY_LOCAL_MACHINE\Software\Microsoft\CHome";
         public static readonly string Root = Path.Combine(Path.GetTempPath(), "ta-test-device");
 
         static Device()

@@ -11,7 +11,7 @@ namespace Tests
     /// <summary>The built-in panels' editors, shown as the organizer shows them, and what saving them writes.</summary>
     public class EditorTests
     {
-        const string CHome = @"HKEY_LOCAL_MACHINE\Software\Microsoft\CHome";
+        const string CHome = Device.CHome;
 
         public EditorTests()
         {
@@ -33,10 +33,7 @@ namespace Tests
         /// <summary>Taps the delete zone of the row that shows that item.</summary>
         static void TapDelete(PanelList list, int index)
         {
-            System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
-            int top = (int)typeof(PanelList).GetProperty("TopItem", any).GetValue(list, null);
-            int height = (int)typeof(PanelList).GetProperty("ItemHeight", any).GetValue(list, null);
-            Ui.Press(list, 5, (index - top) * height + 10);
+            Ui.Press(list, 5, Ui.Row(list, index));
         }
 
         static void Show(Form form, Action done)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -11,17 +12,22 @@ namespace Tests
     /// <summary>The modes that TitaniumAlloy's first argument picks, run through Program.Main.</summary>
     public class ModeTests
     {
-        const string CHome = @"HKEY_LOCAL_MACHINE\Software\Microsoft\CHome";
+        const string CHome = Device.CHome;
 
         public ModeTests()
         {
             Device.Reset();
         }
 
-        /// <summary>Waits for a device log to hold the text, as the device's programs run apart.</summary>
+        /// <summary>Waits up to ten seconds for the condition, as the modes' threads and the device's programs run apart.</summary>
+        static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) Thread.Sleep(100);
+        }
+
         static string LogHolding(string name, string text)
         {
-            for (int i = 0; i < 100 && !Device.Log(name).Contains(text); i++) Thread.Sleep(100);
+            Until(() => Device.Log(name).Contains(text));
             return Device.Log(name);
         }
 
@@ -59,11 +65,7 @@ namespace Tests
         {
             OrganizerTests.Run("TAContacts2", "101");
             Form card = null;
-            for (int i = 0; i < 100 && card == null; i++)
-            {
-                Thread.Sleep(100);
-                foreach (Form f in Application.OpenForms) if (f.Text.Contains("Rossi")) card = f;
-            }
+            Until(() => (card = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text.Contains("Rossi"))) != null);
             Assert.NotNull(card);
             card.Invoke(new MethodInvoker(card.Close));
 
@@ -89,7 +91,7 @@ namespace Tests
             {
                 Registry.SetValue(weather, "Pages", "");
                 OrganizerTests.Run(mode);
-                for (int i = 0; i < 100 && (string)Registry.GetValue(weather, "Pages", "") == ""; i++) Thread.Sleep(100);
+                Until(() => (string)Registry.GetValue(weather, "Pages", "") != "");
                 Assert.Equal("Page1;Page2;Page3;Page4;Page5;", Registry.GetValue(weather, "Pages", ""));
             }
             Assert.Equal("18° sunny", Registry.GetValue(weather + @"\CondensedPage", "PluginLabel", ""));

@@ -13,7 +13,7 @@ namespace Tests
     /// <summary>The organizer and its modes, driven through the forms that Program creates.</summary>
     public class OrganizerTests
     {
-        const string CHome = @"HKEY_LOCAL_MACHINE\Software\Microsoft\CHome";
+        const string CHome = Device.CHome;
 
         public OrganizerTests()
         {
@@ -46,11 +46,6 @@ namespace Tests
             return names;
         }
 
-        static int Row(PanelList list, int index)
-        {
-            return index * (int)list.GetType().GetProperty("ItemHeight", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list, null) + 10;
-        }
-
         static string Order()
         {
             string xml = (string)Registry.GetValue(CHome, "ExtensibilityXML", "");
@@ -76,16 +71,16 @@ namespace Tests
                     tips.Add(Ui.Field<Label>(f, "labelTip").Text);
                     Assert.True(List(f).Visible);
                     Assert.Equal(3, List(f).Items.Count);
-                    Ui.Mouse(List(f), "Down", 50, Row(List(f), 1));
+                    Ui.Mouse(List(f), "Down", 50, Ui.Row(List(f), 1));
                 }),
                 Ui.Wait(400),
-                Ui.When("InitialTipForm", f => { Ui.Mouse(List(f), "Up", 50, Row(List(f), 1)); tips.Add(Ui.Field<Label>(f, "labelTip").Text); Ui.Menu(f, "nextMenuItem"); }),
-                Ui.When("InitialTipForm", f => { tips.Add(Ui.Field<Label>(f, "labelTip").Text); Ui.Mouse(List(f), "Down", 50, Row(List(f), 1)); }),
+                Ui.When("InitialTipForm", f => { Ui.Mouse(List(f), "Up", 50, Ui.Row(List(f), 1)); tips.Add(Ui.Field<Label>(f, "labelTip").Text); Ui.Menu(f, "nextMenuItem"); }),
+                Ui.When("InitialTipForm", f => { tips.Add(Ui.Field<Label>(f, "labelTip").Text); Ui.Mouse(List(f), "Down", 50, Ui.Row(List(f), 1)); }),
                 Ui.Wait(400),
                 Ui.When("InitialTipForm", f =>
                 {
-                    Ui.Mouse(List(f), "Move", 50, Row(List(f), 2) + 30);
-                    Ui.Mouse(List(f), "Up", 50, Row(List(f), 2) + 30);
+                    Ui.Mouse(List(f), "Move", 50, Ui.Row(List(f), 2) + 30);
+                    Ui.Mouse(List(f), "Up", 50, Ui.Row(List(f), 2) + 30);
                     tips.Add(Ui.Field<Label>(f, "labelTip").Text);
                     Ui.Menu(f, "nextMenuItem");
                 }),
@@ -139,10 +134,10 @@ namespace Tests
         {
             OrganizeForm form = Organizer();
             PanelList list = List(form);
-            Ui.Mouse(list, "Down", 100, Row(list, 0));
+            Ui.Mouse(list, "Down", 100, Ui.Row(list, 0));
             Ui.Pump(400);
-            Ui.Mouse(list, "Move", 100, Row(list, 1) + 40);
-            Ui.Mouse(list, "Up", 100, Row(list, 1) + 40);
+            Ui.Mouse(list, "Move", 100, Ui.Row(list, 1) + 40);
+            Ui.Mouse(list, "Up", 100, Ui.Row(list, 1) + 40);
             Assert.Equal(new[] { "CHomeFavs", "CWelcomeCenter", "CPhone" }, Names(list).GetRange(0, 3));
 
             Ui.Key(list, Keys.Enter);
@@ -158,16 +153,16 @@ namespace Tests
         {
             OrganizeForm form = Organizer();
             PanelList list = List(form);
-            Ui.Press(list, 5, Row(list, 0));
+            Ui.Press(list, 5, Ui.Row(list, 0));
             Assert.Equal("CWelcomeCenter", Names(list)[0]);
 
             Action done = Ui.Script(Ui.Answer("No"));
-            Ui.Press(list, 5, Row(list, 1));
+            Ui.Press(list, 5, Ui.Row(list, 1));
             done();
             Assert.Equal("CHomeFavs", Names(list)[1]);
 
             done = Ui.Script(Ui.Answer("Yes"));
-            Ui.Press(list, 5, Row(list, 1));
+            Ui.Press(list, 5, Ui.Row(list, 1));
             done();
             Assert.DoesNotContain("CHomeFavs", Names(list));
             CloseAnswering(form, "No");
@@ -181,11 +176,11 @@ namespace Tests
             PanelList list = List(form);
             int home = list.ClientSize.Width - 5;
 
-            Ui.Press(list, home, Row(list, 1));
+            Ui.Press(list, home, Ui.Row(list, 1));
             Assert.Equal(((PanelItem)list.Items[0]).Guid, Ui.Field<Guid>(form, "homeGuid"));
 
             Action done = Ui.Script(Ui.Answer("Yes"));
-            Ui.Press(list, home, Row(list, 2));
+            Ui.Press(list, home, Ui.Row(list, 2));
             done();
             Assert.Equal(((PanelItem)list.Items[2]).Guid, Ui.Field<Guid>(form, "homeGuid"));
             CloseAnswering(form, "No");
@@ -241,9 +236,9 @@ namespace Tests
             PanelList list = List(form);
             MenuItem edit = Ui.Field<MenuItem>(form, "editMenuItem");
 
-            Ui.Press(list, 100, Row(list, 0));
+            Ui.Press(list, 100, Ui.Row(list, 0));
             Assert.False(edit.Enabled);
-            Ui.Press(list, 100, Row(list, 1));
+            Ui.Press(list, 100, Ui.Row(list, 1));
             Assert.True(edit.Enabled);
             bool opened = false;
             Action done = Ui.Script(Ui.When("TAWeatherEditForm", f => { opened = true; f.Close(); }));
@@ -251,7 +246,7 @@ namespace Tests
             done();
             Assert.True(opened);
 
-            Ui.Press(list, 100, Row(list, 2));
+            Ui.Press(list, 100, Ui.Row(list, 2));
             Assert.True(edit.Enabled);
             CloseAnswering(form, "No");
         }
@@ -266,7 +261,7 @@ namespace Tests
             Assert.True(form.Visible);
 
             done = Ui.Script(Ui.Answer("No"));
-            Ui.Press(List(form), 100, Row(List(form), 0));
+            Ui.Press(List(form), 100, Ui.Row(List(form), 0));
             form.AddPanel("TASearch", "Search", Common.RegistryPluginGUID, "", "TASearch");
             Ui.Menu(form, "menuItem6");
             done();

@@ -10,7 +10,7 @@ namespace Tests
     /// <summary>The library's BasePanel, through its example plug-in loaded as the organizer loads it.</summary>
     public class PluginTests
     {
-        const string CHome = @"HKEY_LOCAL_MACHINE\Software\Microsoft\CHome";
+        const string CHome = Device.CHome;
 
         public PluginTests()
         {

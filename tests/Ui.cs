@@ -60,6 +60,14 @@ namespace Tests
             Mouse(control, "Up", x, y);
         }
 
+        /// <summary>A y inside the row that shows that item of a panel list, as it is scrolled now.</summary>
+        public static int Row(TitaniumAlloy.PanelList list, int index)
+        {
+            int top = (int)typeof(TitaniumAlloy.PanelList).GetProperty("TopItem", Any).GetValue(list, null);
+            int height = (int)typeof(TitaniumAlloy.PanelList).GetProperty("ItemHeight", Any).GetValue(list, null);
+            return (index - top) * height + 10;
+        }
+
         public static void Key(Control control, Keys key)
         {
             Call(control, "OnKeyDown", new KeyEventArgs(key));
