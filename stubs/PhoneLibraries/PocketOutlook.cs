@@ -71,7 +71,13 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             throw new ArgumentException("No contact with ItemId " + itemId);
         }
 
-        internal static List<XmlElement> Load()
+        Contact(XmlElement entry)
+        {
+            this.entry = entry;
+            ItemId = new ItemId(int.Parse(entry.GetAttribute("ItemId")));
+        }
+
+        static List<XmlElement> Load()
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(StorePath);
@@ -81,6 +87,12 @@ namespace Microsoft.WindowsMobile.PocketOutlook
                 list.Add(e);
             }
             return list;
+        }
+
+        /// <summary>Every contact in the store, read once.</summary>
+        internal static List<Contact> All()
+        {
+            return Load().ConvertAll(e => new Contact(e));
         }
 
         public ItemId ItemId { get; private set; }
@@ -107,6 +119,17 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             get { return entry.GetAttribute(property.ToString()); }
         }
 
+        /// <summary>The phone properties that have a value, in the order of ContactProperty.</summary>
+        internal List<ContactProperty> Numbers()
+        {
+            List<ContactProperty> numbers = new List<ContactProperty>();
+            foreach (ContactProperty p in Enum.GetValues(typeof(ContactProperty)))
+            {
+                if (p != ContactProperty.All && this[p].Length > 0) numbers.Add(p);
+            }
+            return numbers;
+        }
+
         internal string FileAs
         {
             get { return (FirstName + " " + LastName).Trim().Length > 0 ? (FirstName + " " + LastName).Trim() : CompanyName; }
@@ -119,10 +142,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             card.Dock = DockStyle.Fill;
             card.Items.Add(FileAs);
             if (CompanyName.Length > 0) card.Items.Add(CompanyName);
-            foreach (ContactProperty p in Enum.GetValues(typeof(ContactProperty)))
-            {
-                if (p != ContactProperty.All && this[p].Length > 0) card.Items.Add(p + ": " + this[p]);
-            }
+            foreach (ContactProperty p in Numbers()) card.Items.Add(p + ": " + this[p]);
             using (Form form = new Form())
             {
                 form.Text = FileAs;

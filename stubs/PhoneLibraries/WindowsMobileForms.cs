@@ -1,11 +1,9 @@
 // Stand-in for the phone's Microsoft.WindowsMobile.Forms library: the contact chooser. It lists the
 // device's contacts (ChooseContactOnly) or the numbers of SelectedContact that have a value
 // (ChoosePropertyOnly); OK takes the highlighted entry.
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Xml;
 using Microsoft.WindowsMobile.PocketOutlook;
 
 namespace Microsoft.WindowsMobile.Forms
@@ -22,29 +20,19 @@ namespace Microsoft.WindowsMobile.Forms
 
         public DialogResult ShowDialog()
         {
-            List<Contact> contacts = new List<Contact>();
-            List<ContactProperty> properties = new List<ContactProperty>();
+            List<Contact> contacts = null;
+            List<ContactProperty> properties = null;
             ListBox list = new ListBox();
             list.Dock = DockStyle.Fill;
             if (ChoosePropertyOnly)
             {
-                foreach (ContactProperty p in Enum.GetValues(typeof(ContactProperty)))
-                {
-                    if (p != ContactProperty.All && SelectedContact[p].Length > 0)
-                    {
-                        properties.Add(p);
-                        list.Items.Add(p + ": " + SelectedContact[p]);
-                    }
-                }
+                properties = SelectedContact.Numbers();
+                foreach (ContactProperty p in properties) list.Items.Add(p + ": " + SelectedContact[p]);
             }
             else
             {
-                foreach (XmlElement e in Contact.Load())
-                {
-                    Contact c = new Contact(new ItemId(int.Parse(e.GetAttribute("ItemId"))));
-                    contacts.Add(c);
-                    list.Items.Add(c.FileAs);
-                }
+                contacts = Contact.All();
+                foreach (Contact c in contacts) list.Items.Add(c.FileAs);
             }
             Button ok = new Button();
             ok.Text = "OK";
