@@ -139,7 +139,7 @@ namespace Tests
                 () =>
                 {
                     Form f = Ui.Open("TAWeatherFindCityForm");
-                    if (f == null || Ui.Field<Label>(f, "label1").Text != Resources.WeatherPanelFindCityCityNotFound) return false;
+                    if (f == null || !Ui.Field<Label>(f, "label1").Text.StartsWith(Resources.WeatherPanelFindCityCityNotFound.Split('\'')[0])) return false;
                     notFound = Ui.Field<Label>(f, "label1").Text;
                     Ui.Menu(f, "menuItem2");
                     return true;
@@ -163,7 +163,7 @@ namespace Tests
                     Ui.Menu(f, "menuItem1");
                 })));
 
-            Assert.Equal(Resources.WeatherPanelFindCityCityNotFound, notFound);
+            Assert.Equal(String.Format(Resources.WeatherPanelFindCityCityNotFound, "atlantis"), notFound);
             Assert.Equal(Resources.LocationLabel + " Portland, OR", location);
             panel.Save(true);
             string weather = CHome + @"\TAWeather";
@@ -199,11 +199,13 @@ namespace Tests
                 Ui.Menu(f, "menuItem1");
             });
             bool full = false, freed = false;
+            int drawn = 0;
             List<Func<bool>> steps = new List<Func<bool>>();
             foreach (string name in new[] { "Notes", "Calculator", "Game1", "Game2", "Game3", "Game4", "Game5", "Solitaire" })
             {
                 steps.Add(pick);
                 steps.Add(choose(name));
+                if (name == "Game1") steps.Add(Ui.When("TAAppsEditForm", f => drawn = (int)Ui.Call(List(f, "appsList"), "get_DrawCount")));
             }
             steps.Add(Ui.When("TAAppsEditForm", f =>
             {
@@ -215,6 +217,7 @@ namespace Tests
             Show(panel.GetEditForm(), Ui.Script(steps.ToArray()));
 
             Assert.Equal(new[] { "Calculator", "Game1", "Game2", "Game3", "Game4", "Game5", "Notes", "Solitaire", "Tasks" }, offered);
+            Assert.Equal(3, drawn);
             Assert.True(full);
             Assert.True(freed);
             panel.Save(true);

@@ -75,7 +75,7 @@ namespace Tests
                 Action done = Ui.Script(() => (message = Ui.Message()) != null, Ui.Answer("OK"));
                 OrganizerTests.Run("TAContacts2", id);
                 done();
-                Assert.Equal(Resources.ContactDeleted, message);
+                Assert.Equal(String.Format(Resources.ContactDeleted, id), message);
             }
         }
 
@@ -95,6 +95,7 @@ namespace Tests
                 Assert.Equal("Page1;Page2;Page3;Page4;Page5;", Registry.GetValue(weather, "Pages", ""));
             }
             Assert.Equal("18° sunny", Registry.GetValue(weather + @"\CondensedPage", "PluginLabel", ""));
+            Assert.Matches(@"^Rain Showers Precipitation: 60(\.0+)? ?%$", (string)Registry.GetValue(weather + @"\Page3", "Description", ""));
             Assert.Contains("CeRunAppAtTime", LogHolding("os.log", "CeRunAppAtTime"));
         }
 

@@ -68,9 +68,10 @@ namespace Tests
             return (index - top) * height + 10;
         }
 
+        /// <summary>A key press as Windows Forms hands it on: only a key the control claims as input reaches OnKeyDown.</summary>
         public static void Key(Control control, Keys key)
         {
-            Call(control, "OnKeyDown", new KeyEventArgs(key));
+            if ((bool)Call(control, "IsInputKey", key)) Call(control, "OnKeyDown", new KeyEventArgs(key));
         }
 
         public static void Menu(object form, string item)

@@ -431,6 +431,15 @@ namespace TitaniumAlloy
             base.OnHandleCreated(e);
         }
 
+        /// <summary>
+        /// On the phone every key reaches the focused control; desktop Windows Forms keeps Up, Down
+        /// and Enter as dialog keys unless the list claims them.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Enter || base.IsInputKey(keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             switch (e.KeyCode)

@@ -129,7 +129,7 @@ namespace TitaniumAlloy
                         }
                         catch
                         {
-                            MessageBox.Show(Resources.ContactDeleted);
+                            MessageBox.Show(String.Format(Resources.ContactDeleted, args[1]));
                         }
                     }
                 }

@@ -238,9 +238,10 @@ namespace TitaniumAlloy
 
         private void menuItem2_Click(object sender, EventArgs e)
         {
-            // The selection form changes appsList.Items directly, so the count is checked again
-            // afterwards.
+            // The selection form changes appsList.Items directly, so the list is refreshed and the
+            // count is checked again afterwards.
             Common.ShowForm(this, new TAAppsSelectAppForm(appsList.Items));
+            appsList.Refresh(0);
 
             if (appsList.Items.Count >= MAX_APPS)
                 this.menuItem2.Enabled = false;

@@ -146,7 +146,7 @@ namespace TitaniumAlloy
         /// <param name="e"></param>
         public void UpdateLabelText(object sender, EventArgs e)
         {
-            label1.Text = Resources.WeatherPanelFindCityCityNotFound;
+            label1.Text = String.Format(Resources.WeatherPanelFindCityCityNotFound, queryText);
         }
 
         /// <summary>

@@ -373,7 +373,7 @@ namespace TitaniumAlloy
                             rkeyio.SetValue("TodayHigh", "");
                             rkeyio.SetValue("ForecastLow", String.Format(Resources.WeatherPanelDayLowFormat, Resources.WeatherPanelDayLowText, page.Low + "°"));
                             rkeyio.SetValue("ForecastHigh", String.Format(Resources.WeatherPanelDayHighFormat, Resources.WeatherPanelDayHighText, page.High + "°"));
-                            rkeyio.SetValue("Description", page.Description + " " + String.Format(Resources.WeatherPanelPrecipitationFormat, page.Precipitation, Resources.WeatherPanelPrecipitationText));
+                            rkeyio.SetValue("Description", page.Description + " " + String.Format(Resources.WeatherPanelPrecipitationFormat, page.Precipitation / 100.0, Resources.WeatherPanelPrecipitationText));
                             rkeyio.SetValue("Temperature", "");
                             rkeyio.SetValue("DayOfWeek", page.DayOfTheWeek);
                         }
@@ -387,7 +387,7 @@ namespace TitaniumAlloy
                             // Today omits a zero precipitation, while forecast pages always show
                             // it.
                             if (page.Precipitation != 0)
-                                precipText = " " + String.Format(Resources.WeatherPanelPrecipitationFormat, page.Precipitation, Resources.WeatherPanelPrecipitationText);
+                                precipText = " " + String.Format(Resources.WeatherPanelPrecipitationFormat, page.Precipitation / 100.0, Resources.WeatherPanelPrecipitationText);
                             rkeyio.SetValue("Description", page.Description + precipText);
                             rkeyio.SetValue("Temperature", page.Temperature + "°");
                             // The observation time label uses the device's current time, not the

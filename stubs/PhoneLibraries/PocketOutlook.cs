@@ -135,7 +135,7 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             get { return (FirstName + " " + LastName).Trim().Length > 0 ? (FirstName + " " + LastName).Trim() : CompanyName; }
         }
 
-        /// <summary>Shows the contact's card: its name, company and numbers.</summary>
+        /// <summary>Shows the contact's card: its name, company and numbers; OK closes it.</summary>
         public void ShowDialog()
         {
             ListBox card = new ListBox();
@@ -143,11 +143,17 @@ namespace Microsoft.WindowsMobile.PocketOutlook
             card.Items.Add(FileAs);
             if (CompanyName.Length > 0) card.Items.Add(CompanyName);
             foreach (ContactProperty p in Numbers()) card.Items.Add(p + ": " + this[p]);
+            Button ok = new Button();
+            ok.Text = "OK";
+            ok.Dock = DockStyle.Bottom;
+            ok.DialogResult = DialogResult.OK;
             using (Form form = new Form())
             {
                 form.Text = FileAs;
                 form.ClientSize = new Size(480, 536);
                 form.Controls.Add(card);
+                form.Controls.Add(ok);
+                form.AcceptButton = ok;
                 form.ShowDialog();
             }
         }
