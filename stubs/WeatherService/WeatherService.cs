@@ -37,7 +37,7 @@ namespace WeatherService
                     while (true)
                     {
                         System.Threading.Thread.Sleep(1000);
-                        if (!Directory.Exists("/proc/" + parent)) Environment.Exit(0);
+                        if (!Directory.Exists("/proc/" + parent)) System.Diagnostics.Process.GetCurrentProcess().Kill();
                     }
                 }) { IsBackground = true }.Start();
             }
