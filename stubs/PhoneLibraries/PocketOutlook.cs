@@ -138,23 +138,33 @@ namespace Microsoft.WindowsMobile.PocketOutlook
         /// <summary>Shows the contact's card: its name, company and numbers; OK closes it.</summary>
         public void ShowDialog()
         {
-            ListBox card = new ListBox();
-            card.Dock = DockStyle.Fill;
-            card.Items.Add(FileAs);
-            if (CompanyName.Length > 0) card.Items.Add(CompanyName);
-            foreach (ContactProperty p in Numbers()) card.Items.Add(p + ": " + this[p]);
+            List<string> rows = new List<string> { FileAs };
+            if (CompanyName.Length > 0) rows.Add(CompanyName);
+            foreach (ContactProperty p in Numbers()) rows.Add(p + ": " + this[p]);
+            ShowList(FileAs, rows);
+        }
+
+        /// <summary>
+        /// Shows the rows in a list with OK below it, as the phone's contact card and chooser do.
+        /// Returns the row highlighted when OK was tapped, or -1.
+        /// </summary>
+        internal static int ShowList(string title, List<string> rows)
+        {
+            ListBox list = new ListBox();
+            list.Dock = DockStyle.Fill;
+            list.Items.AddRange(rows.ToArray());
             Button ok = new Button();
             ok.Text = "OK";
             ok.Dock = DockStyle.Bottom;
             ok.DialogResult = DialogResult.OK;
             using (Form form = new Form())
             {
-                form.Text = FileAs;
+                form.Text = title;
                 form.ClientSize = new Size(480, 536);
-                form.Controls.Add(card);
+                form.Controls.Add(list);
                 form.Controls.Add(ok);
                 form.AcceptButton = ok;
-                form.ShowDialog();
+                return form.ShowDialog() == DialogResult.OK ? list.SelectedIndex : -1;
             }
         }
     }

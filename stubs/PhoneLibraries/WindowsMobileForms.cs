@@ -2,7 +2,6 @@
 // device's contacts (ChooseContactOnly) or the numbers of SelectedContact that have a value
 // (ChoosePropertyOnly); OK takes the highlighted entry.
 using System.Collections.Generic;
-using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.WindowsMobile.PocketOutlook;
 
@@ -22,45 +21,32 @@ namespace Microsoft.WindowsMobile.Forms
         {
             List<Contact> contacts = null;
             List<ContactProperty> properties = null;
-            ListBox list = new ListBox();
-            list.Dock = DockStyle.Fill;
+            List<string> rows;
             if (ChoosePropertyOnly)
             {
                 properties = SelectedContact.Numbers();
-                foreach (ContactProperty p in properties) list.Items.Add(p + ": " + SelectedContact[p]);
+                rows = properties.ConvertAll(p => p + ": " + SelectedContact[p]);
             }
             else
             {
                 contacts = Contact.All();
-                foreach (Contact c in contacts) list.Items.Add(c.FileAs);
+                rows = contacts.ConvertAll(c => c.FileAs);
             }
-            Button ok = new Button();
-            ok.Text = "OK";
-            ok.Dock = DockStyle.Bottom;
-            ok.DialogResult = DialogResult.OK;
-            using (Form form = new Form())
+            int picked = Contact.ShowList(ChoosePropertyOnly ? SelectedContact.FileAs : "Contacts", rows);
+            if (picked < 0)
             {
-                form.Text = ChoosePropertyOnly ? SelectedContact.FileAs : "Contacts";
-                form.ClientSize = new Size(480, 536);
-                form.Controls.Add(list);
-                form.Controls.Add(ok);
-                form.AcceptButton = ok;
-                DialogResult result = form.ShowDialog();
-                if (result != DialogResult.OK || list.SelectedIndex < 0)
-                {
-                    return DialogResult.Cancel;
-                }
-                if (ChoosePropertyOnly)
-                {
-                    SelectedProperty = properties[list.SelectedIndex];
-                    SelectedPropertyValue = SelectedContact[SelectedProperty];
-                }
-                else
-                {
-                    SelectedContact = contacts[list.SelectedIndex];
-                }
-                return DialogResult.OK;
+                return DialogResult.Cancel;
             }
+            if (ChoosePropertyOnly)
+            {
+                SelectedProperty = properties[picked];
+                SelectedPropertyValue = SelectedContact[SelectedProperty];
+            }
+            else
+            {
+                SelectedContact = contacts[picked];
+            }
+            return DialogResult.OK;
         }
     }
 }
