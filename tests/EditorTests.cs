@@ -185,7 +185,7 @@ namespace Tests
             for (int i = 1; i <= 5; i++)
             {
                 File.WriteAllText(programs + "Game" + i + ".lnk", "17#\"/windows/solitaire.exe\"");
-                Registry.LocalMachine.CreateSubKey(@"Security\Shell\StartInfo\Start\Game" + i + ".lnk").Close();
+                if (i < 5) Registry.LocalMachine.CreateSubKey(@"Security\Shell\StartInfo\Start\Game" + i + ".lnk").Close();
             }
             AppsPanel panel = new AppsPanel();
             panel.Initialize();
@@ -228,6 +228,7 @@ namespace Tests
             Assert.Equal("/windows/calc.exe,-101", Registry.GetValue(apps + @"\FavAppsPage1", "ProgramIcon2", ""));
             byte[] png = File.ReadAllBytes((string)Registry.GetValue(apps + @"\FavAppsPage1", "ProgramIcon1", ""));
             Assert.Equal((byte)'P', png[1]);
+            Assert.Null(Registry.GetValue(apps + @"\FavAppsPage2", "ProgramIcon2", null));
             Assert.Equal(programs + "Solitaire.lnk", Registry.GetValue(apps + @"\FavAppsPage2", "ProgramURL3", ""));
             Assert.Null(Registry.GetValue(apps + @"\FavAppsPage2", "ProgramURL4", null));
         }

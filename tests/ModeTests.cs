@@ -48,7 +48,7 @@ namespace Tests
             Assert.Equal("older", Registry.GetValue(CHome + @"\TASearch", "history1", ""));
 
             done = Ui.Script(Ui.When("SearchForm", f => { Ui.Menu(f, "menuItem3"); f.Close(); }));
-            OrganizerTests.Run("TASearch", "Web", "http://search.example/?q=%s");
+            OrganizerTests.Run("TASearch", "Web", "Search", "http://search.example/?q=%s");
             done();
             Assert.Equal("", Registry.GetValue(CHome + @"\TASearch", "history0", ""));
         }

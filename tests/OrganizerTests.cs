@@ -140,6 +140,13 @@ namespace Tests
             Ui.Mouse(list, "Up", 100, Ui.Row(list, 1) + 40);
             Assert.Equal(new[] { "CHomeFavs", "CWelcomeCenter", "CPhone" }, Names(list).GetRange(0, 3));
 
+            // A hold below the last row carries nothing.
+            Ui.Mouse(list, "Down", 100, Ui.Row(list, list.Items.Count) + 20);
+            Ui.Pump(400);
+            Ui.Mouse(list, "Move", 100, Ui.Row(list, 0));
+            Ui.Mouse(list, "Up", 100, Ui.Row(list, 0));
+            Assert.Equal(new[] { "CHomeFavs", "CWelcomeCenter", "CPhone" }, Names(list).GetRange(0, 3));
+
             Ui.Key(list, Keys.Enter);
             Ui.Key(list, Keys.Down);
             Ui.Key(list, Keys.Down);
@@ -281,6 +288,15 @@ namespace Tests
             Assert.Contains("<Layout Name=\"TASearch\" Resolution=\"800x480\">", File.ReadAllText("/windows/Titanium_800x480.cpr"));
             Assert.DoesNotContain("TAWeather", File.ReadAllText("/windows/Titanium_480x800.cpr"));
             Assert.Contains("SHOnPluginDataChange", Device.Log("os.log"));
+
+            Registry.SetValue(CHome, "ExtensibilityXML", "");
+            Registry.SetValue(CHome, "DefaultXML", "");
+            form = Organizer();
+            string message = null;
+            done = Ui.Script(Ui.Answer("Yes"), () => (message = Ui.Message()) != null, Ui.Answer("OK"));
+            Ui.Menu(form, "menuItem6");
+            done();
+            Assert.Equal(Resources.UnableToSave, message);
         }
 
         [Fact]

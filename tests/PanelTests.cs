@@ -33,14 +33,14 @@ namespace Tests
         {
             SearchPanel saved = new SearchPanel();
             saved.AddPage("Web", "http://search.example/?q=%s");
-            saved.AddPage("Wiki", "http://wiki.example/w?search=%s&go=1");
+            saved.AddPage("Wiki Search", "http://wiki.example/w?search=%s&go=1");
             saved.Save(true);
 
             SearchPanel loaded = new SearchPanel();
             loaded.Initialize();
             List<SearchPanelPage> pages = loaded.GetPagesCollection();
             Assert.Equal(2, pages.Count);
-            Assert.Equal("Wiki", pages[1].DisplayText);
+            Assert.Equal("Wiki Search", pages[1].DisplayText);
             Assert.Equal("http://wiki.example/w?search=%s&go=1", pages[1].SearchURL);
         }
 

@@ -30,6 +30,7 @@ namespace Tests
             panel.Initialize();
             panel.Save(true);
             Assert.Contains("<Layout Name=\"TAExample\" Resolution=\"480x800\">", File.ReadAllText("/windows/Titanium_480x800.cpr"));
+            Assert.StartsWith("<Titanium Resolution=\"480x800\">", File.ReadAllText("/windows/Titanium_480x800.cpr"));
             Assert.Contains("<Layout Name=\"CClock\"", File.ReadAllText("/windows/Titanium_480x800.cpr"));
             Assert.Contains("<Layout Name=\"TAExample\" Resolution=\"800x480\">", File.ReadAllText("/windows/Titanium_800x480.cpr"));
             Assert.Equal("Page1;", Registry.GetValue(CHome + @"\TAExample", "Pages", ""));
@@ -40,10 +41,11 @@ namespace Tests
             Assert.DoesNotContain("TAExample", File.ReadAllText("/windows/Titanium_480x800.cpr"));
             Assert.DoesNotContain("TAExample", File.ReadAllText("/windows/Titanium_800x480.cpr"));
 
-            File.Copy("/IMGFS/Titanium_480x800.cpr", "/IMGFS/Other_480x800.cpr", true);
+            File.WriteAllText("/IMGFS/Other_480x800.cpr", "<?xml version=\"1.0\"?>\n" + File.ReadAllText("/IMGFS/Titanium_480x800.cpr"));
             Registry.SetValue(CHome, "ExtensibilityXML", "<Plugins Order=\"CClock;\" CPRFileName=\"Other.cpr\" />");
             Example().Save(true);
             Assert.Contains("TAExample", File.ReadAllText("/windows/Other_480x800.cpr"));
+            Assert.Contains("<Layout Name=\"CClock\"", File.ReadAllText("/windows/Other_480x800.cpr"));
         }
     }
 }

@@ -284,15 +284,17 @@ namespace TitaniumAlloy
 
                             // A missing subkey or an unparsable GUID only skips this entry,
                             // through the inner catch.
-                            RegistryKey panelKey = titaniumKey.OpenSubKey(s);
-                            PanelItem panelItem = new PanelItem(
-                                s,
-                                (string)panelKey.GetValue(Common.LocName),
-                                itemCounter,
-                                new Guid((string)panelKey.GetValue(Common.GUID)),
-                                Common.TitaniumKeyPath + "\\" + s,
-                                (string)panelKey.GetValue(Common.Layout));
-                            panelList.Items.Add(panelItem);
+                            using (RegistryKey panelKey = titaniumKey.OpenSubKey(s))
+                            {
+                                PanelItem panelItem = new PanelItem(
+                                    s,
+                                    (string)panelKey.GetValue(Common.LocName),
+                                    itemCounter,
+                                    new Guid((string)panelKey.GetValue(Common.GUID)),
+                                    Common.TitaniumKeyPath + "\\" + s,
+                                    (string)panelKey.GetValue(Common.Layout));
+                                panelList.Items.Add(panelItem);
+                            }
                             itemCounter++;
                         }
                         catch

@@ -85,8 +85,9 @@ namespace TitaniumAlloy
                 // hence the null check that ends the scan.
                 for (int i = 1; i <= rkey.SubKeyCount; i++)
                 {
-                    // The previous page key is not closed before this assignment; only the last
-                    // one opened is closed in finally.
+                    // The previous page key is closed first; the last one opened is closed in
+                    // finally.
+                    if (rkeyio != null) rkeyio.Close();
                     rkeyio = rkey.OpenSubKey("FavAppsPage" + i);
 
                     if (rkeyio == null)
@@ -235,14 +236,12 @@ namespace TitaniumAlloy
                             try
                             {
                                 // Looks up the Start-menu entry by the path relative to the
-                                // Programs folder; the + 1 skips the separator, so FilePath must
-                                // start with that folder or Substring throws and the whole update
-                                // is abandoned by the outer catch.
+                                // Programs folder; the + 1 skips the separator. A FilePath outside
+                                // that folder (Substring throws) or a missing Start entry
+                                // (rkeyshortcut null) leaves shortcutProcessed false, and only
+                                // this slot's icon is cleared below.
                                 rkeyshortcut = Registry.LocalMachine.OpenSubKey(@"Security\Shell\StartInfo\Start\" + app.FilePath.Substring(programsDirectory.Length + 1));
 
-                                // A missing Start entry leaves rkeyshortcut null and this throws;
-                                // shortcutProcessed stays false and the outer catch ends the
-                                // update.
                                 string icon = (string)rkeyshortcut.GetValue("Icon");
                                 if (icon != null)
                                 {
@@ -255,14 +254,17 @@ namespace TitaniumAlloy
                                     // Alternatively we extract the icon to an imagefile
                                     string iconsDirectory = Path.Combine(baseDirectory, @"TAApps");
                                     Directory.CreateDirectory(iconsDirectory);
-                                    // Extracted icons are named after the shortcut file, so two
-                                    // shortcuts with the same file name in different folders share
-                                    // one PNG.
-                                    icon = Path.Combine(iconsDirectory, Path.GetFileNameWithoutExtension(app.FilePath) + ".png");
+                                    // Extracted icons are named after the shortcut's path within the
+                                    // Programs folder, so shortcuts of the same name in different
+                                    // folders keep their own PNG.
+                                    icon = Path.Combine(iconsDirectory, Path.ChangeExtension(app.FilePath.Substring(programsDirectory.Length + 1).Replace(Path.DirectorySeparatorChar, '_'), ".png"));
                                     SaveShortcutIcon(app.FilePath, icon);
                                     rkeyio.SetValue("ProgramIcon" + (i % 4 + 1), icon);
                                     shortcutProcessed = true;
                                 }
+                            }
+                            catch (Exception)
+                            {
                             }
                             finally
                             {

@@ -69,6 +69,7 @@ namespace TitaniumAlloy
 						string id = (string)key.GetValue(Common.ActionURL);
 						string skUrl = (string)key.GetValue(Common.SK2URL);
 						string displayText = (string)key.GetValue(DisplayText);
+						key.Close();
 						// The "TAContacts1" prefix after the first ';' is dropped; for example,
 						// "x;TAContacts1 42" gives "42". With no ';', IndexOf is -1, so the cut
 						// starts at 11.
@@ -418,6 +419,7 @@ namespace TitaniumAlloy
 						// before UnlockBits.
 						WriteImage(path, bmpdt.Height, bmpdt.Width, bmpdt.Stride, bmpdt.Scan0);
 						clone.UnlockBits(bmpdt);
+						clone.Dispose();
 						rk.SetValue(ContactImage, path);
 					}
 					else
@@ -432,6 +434,7 @@ namespace TitaniumAlloy
 					if (sw != null) sw.Close();
 				}
 			}
+			contactImage.Dispose();
 		}
 
 		/// <summary>

@@ -189,6 +189,7 @@ namespace TitaniumAlloy
             Graphics g = this.CreateGraphics();
 
             Size sizeForTip = Common.MeasureStringEx(g, labelTip.Text, labelTip.Font, r);
+            g.Dispose();
 
             // Set new height
             labelTip.Height = sizeForTip.Height;

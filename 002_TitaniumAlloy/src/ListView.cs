@@ -56,14 +56,14 @@ namespace TitaniumAlloy
             int index = y / ItemHeight;
             index += TopItem;
 
-            // This only clears the flag; the selection and activation below still run.
+            // A tap to be ignored, one during a scroll animation or one below the last item
+            // clears the flag and changes nothing else.
             if (ignoreMouseUp || Animating || index >= Items.Count)
             {
                 ignoreMouseUp = false;
+                return;
             }
 
-            // An index past the end is assigned here as well; only the check below keeps
-            // ItemActivate from firing for it.
             SelectedIndex = index;
 
             if (mouseDown && index > -1 && index < Items.Count)

@@ -44,9 +44,13 @@ namespace TitaniumAlloy
         {
             int index = y / ItemHeight;
             index += TopItem;
-            // These conditions only reset ignoreMouseUp; the selection below is still set.
+            // A tap to be ignored, one during a scroll animation or one below the last row
+            // clears the flag and leaves the selection as it is.
             if (ignoreMouseUp || this.Animating || index >= this.Items.Count)
+            {
                 ignoreMouseUp = false;
+                return;
+            }
             SelectedIndex = index;
         }
 
@@ -129,8 +133,8 @@ namespace TitaniumAlloy
                     }
                 }
             }
-            // Draws the back buffer at the control's bounds within the target graphics.
-            e.Graphics.DrawImage(this.Buffer, this.Bounds.X, this.Bounds.Y);
+            // The paint graphics is in client coordinates, so the buffer goes at its origin.
+            e.Graphics.DrawImage(this.Buffer, 0, 0);
         }
     }
 }

@@ -666,8 +666,8 @@ namespace TitaniumAlloy
 
         /// <summary>
         /// Writes the order, re-enables panels, lets each panel save its own state, stores the XML
-        /// and home GUID, and then notifies the shell. The form closes afterwards even when a step
-        /// fails.
+        /// and home GUID, and then notifies the shell. It runs from the Closing handler, so the form
+        /// closes afterwards even when a step fails.
         /// </summary>
         private void Save()
         {
@@ -689,22 +689,27 @@ namespace TitaniumAlloy
 
             XmlDocument doc = new XmlDocument();
             
-            doc.LoadXml(this.extensibilityXML);
+            try
+            {
+                doc.LoadXml(this.extensibilityXML);
+            }
+            catch (XmlException)
+            {
+                // An unreadable document leaves doc empty, so no Plugins node is found below.
+            }
 
             // Accepts Plugins either nested under Plugin or as the root element. If neither is
-            // found, nothing is written and the form stays open.
+            // found, or it has no Order attribute, nothing is written.
             XmlNode node = doc.SelectSingleNode("Plugin/Plugins");
             if (node == null)
             {
                 node = doc.SelectSingleNode("Plugins");
             }
-            if (node == null)
+            if (node == null || node.Attributes["Order"] == null)
             {
                 MessageBox.Show(Resources.UnableToSave);
                 return;
             }
-            // Throws when the node has no Order attribute. Nothing catches that exception inside
-            // Save.
             node.Attributes["Order"].Value = orderString;
             doc.Save(writer);
 
@@ -804,8 +809,6 @@ namespace TitaniumAlloy
                 MessageBox.Show(Resources.FailedToUpdateHomeScreen, "", MessageBoxButtons.OK,
                     MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
             }
-
-            this.Close();
         }
 
         private void menuItem5_Click(object sender, EventArgs e)

@@ -530,7 +530,7 @@ namespace TitaniumAlloy
 
             AutoGestureInfo agi = new AutoGestureInfo();
             // Registers for owner-animated vertical gestures. The step size is one item height.
-            agi.cbSize = WAGIF_IGNORESCROLL;
+            agi.cbSize = Marshal.SizeOf(agi);
             agi.dwFlags = WAGIF_OWNERANIMATE | WAGIF_VSCROLLABLE;
             agi.bVerticalExtent = 100;
             agi.nItemHeight = (UInt32)ItemHeight;

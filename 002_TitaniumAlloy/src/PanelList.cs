@@ -127,7 +127,8 @@ namespace TitaniumAlloy
 
         /// <summary>
         /// Records the press point as both the start and the current position, selects the row
-        /// under it and, if asked, starts the hold timer.
+        /// under it and, if asked, starts the hold timer. A tap below the last row or during an
+        /// animation does neither.
         /// </summary>
         internal void HandleMouseDown(int x, int y, bool startTimer)
         {
@@ -145,6 +146,7 @@ namespace TitaniumAlloy
             {
                 //Don't let the triple tap mess up the selection
                 this.ignoreMouseUp = false;
+                return;
             }
 
             this.SelectedIndex = y2;
@@ -544,7 +546,7 @@ namespace TitaniumAlloy
                 this.maxScroll = this.Items.Count - 1;
 
                 AutoGestureInfo autoGestureInfo = new AutoGestureInfo();
-                autoGestureInfo.cbSize = PanelList.WAGIF_IGNORESCROLL;
+                autoGestureInfo.cbSize = Marshal.SizeOf(autoGestureInfo);
                 if (true == this.moveMode)
                 {
                     // Ignore all pan directions. This has no effect if the view

@@ -81,11 +81,11 @@ namespace TitaniumAlloy
                 }
                 else if (args[0].Equals("TASearch"))
                 {
-                    // A search needs exactly two more arguments; any other count exits without
-                    // showing anything.
-                    if (args.Length == 3)
+                    // A search needs a name, which may span several arguments, and the URL as the
+                    // last one; fewer exits without showing anything.
+                    if (args.Length >= 3)
                     {
-                        Application.Run(new SearchForm(args[1], args[2]));
+                        Application.Run(new SearchForm(string.Join(" ", args, 1, args.Length - 2), args[args.Length - 1]));
                     }
                 }
                 else if (args[0].Equals("TAContacts1"))

@@ -53,6 +53,7 @@ namespace TitaniumAlloy
                     {
                         RegistryKey pageSubKey = pageKey.OpenSubKey(pageName);
                         string actionURL = (string)pageSubKey.GetValue(Common.ActionURL);
+                        pageSubKey.Close();
 
                         // Extract text from action url.
                         actionURL = actionURL.Substring(actionURL.IndexOf(";") + 1); // Remove exe part
@@ -61,12 +62,12 @@ namespace TitaniumAlloy
                         // "TASearch", name, URL. Example: "...exe;TASearch Web URL" leaves
                         // "TASearch Web URL", which gives spacePos 8 and spaceSpacePos 12.
                         int spacePos = actionURL.IndexOf(" "); // Remove command part
-                        int spaceSpacePos = actionURL.IndexOf(" ", spacePos + 1);
+                        int spaceSpacePos = actionURL.LastIndexOf(" ");
 
-                        // Entries without two spaces are skipped. The display text is whatever
-                        // lies between the first two spaces; everything after the second space
-                        // goes to the URL.
-                        if (spacePos >= 0 && spaceSpacePos >= 0)
+                        // Entries without two spaces are skipped. The display text, which may
+                        // hold spaces, is whatever lies between the first and the last space;
+                        // everything after the last space goes to the URL.
+                        if (spacePos >= 0 && spaceSpacePos > spacePos)
                         {
                             string displayText = actionURL.Substring(spacePos, spaceSpacePos - spacePos);
                             string searchURL = actionURL.Substring(spaceSpacePos);

@@ -171,7 +171,7 @@ namespace TitaniumAlloy
         {
             // Taps to the right of twice the delete icon width are treated as list taps; taps to
             // the left may hit a delete icon.
-            if (e.X > Resources.Delete_192.Width * 2)
+            if (e.X > appsList.DeleteIcon.Width * 2)
             {
                 this.appsList.HandleMouseDown(e.X, e.Y, true);
                 return;
@@ -203,6 +203,7 @@ namespace TitaniumAlloy
 
             Graphics grfx = this.CreateGraphics();
             Size stringSize = Common.MeasureStringEx(grfx, label1.Text, label1.Font, workingArea);
+            grfx.Dispose();
             label1.Height = stringSize.Height;
 
             label2.Top = label1.Top + label1.Height;

@@ -213,9 +213,9 @@ namespace TitaniumAlloy
         /// <param name="e"></param>
         private void contactsList_MouseDown(object sender, MouseEventArgs e)
         {
-            // The hit test always uses twice the width of the 192 icon, whichever icon size was
-            // loaded. Taps left of that bound go to the delete path.
-            if (e.X > (Resources.Delete_192.Width * 2)) // mouse down not over delete icon
+            // The hit test uses twice the width of the icon loaded for this DPI. Taps left of that
+            // bound go to the delete path.
+            if (e.X > (contactsList.DeleteIcon.Width * 2)) // mouse down not over delete icon
             {
                 contactsList.HandleMouseDown(e.X, e.Y, true);
             }
@@ -350,6 +350,7 @@ namespace TitaniumAlloy
             // menu. For example, with a working height of 536, label1 at 51 and label2 at 2, the
             // list starts at 53 and is 536 - 53 - MenuHeight tall.
             label1.Height = Common.MeasureStringEx(graphics, label1.Text, label1.Font, w).Height;
+            graphics.Dispose();
             label2.Top = label1.Top + label1.Height;
             contactsList.Top = label2.Top + label2.Height;
             contactsList.Height = w.Height - contactsList.Top - SystemInformation.MenuHeight;

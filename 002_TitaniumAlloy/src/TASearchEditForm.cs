@@ -307,9 +307,9 @@ namespace TitaniumAlloy
 
         private void panelList1_MouseDown(object sender, MouseEventArgs e)
         {
-            // Taps up to twice the width of the 192-dpi delete icon from the left edge count as
-            // the delete button. The same width is used at every DPI.
-            if (e.X > Resources.Delete_192.Width * 2)
+            // Taps up to twice the width of the delete icon drawn at this DPI from the left edge
+            // count as the delete button.
+            if (e.X > this.panelList1.DeleteIcon.Width * 2)
             {
                 // Clicking on the name of the panel.
                 this.panelList1.HandleMouseDown(e.X, e.Y, true);
@@ -387,6 +387,7 @@ namespace TitaniumAlloy
             // The height is measured against the full work-area bounds, so the instruction label
             // can wrap onto several lines.
             Size size = Common.MeasureStringEx(g, label1.Text, label1.Font, bounds);
+            g.Dispose();
 
             label1.Height = size.Height;
             label2.Top = label1.Top + label1.Height;

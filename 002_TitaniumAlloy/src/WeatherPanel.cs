@@ -63,7 +63,7 @@ namespace TitaniumAlloy
 
         /// <summary>
         /// Placeholders are location code, culture and degree type "F" or "C"; values are inserted
-        /// without URL escaping.
+        /// without URL escaping, except the search text, which FindCity escapes.
         /// </summary>
         private const string dataUrlFormat = "http://weather.service.msn.com/data.aspx?wealocations={0}&culture={1}&weadegreetype={2}";
         private const string findUrlFormat = "http://weather.service.msn.com/find.aspx?outputview=search&culture={1}&weasearchstr={0}";
@@ -77,7 +77,7 @@ namespace TitaniumAlloy
             Dictionary<string, string> result = new Dictionary<string, string>();
             try
             {
-                string uri = string.Format(findUrlFormat, query, Resources.WeatherPanelLocale);
+                string uri = string.Format(findUrlFormat, Uri.EscapeDataString(query), Resources.WeatherPanelLocale);
                 XmlDocument doc = new XmlDocument();
                 doc.Load(uri);
                 XmlNodeList nodes = doc.DocumentElement.SelectNodes("weather");

@@ -443,21 +443,26 @@ namespace TitaniumAlloyPlugin
                     XmlReader reader = XmlReader.Create(strReader, readerSettings);
 
                     XmlTextWriter writer = null;
+                    StringWriter rebuilt = new StringWriter();
                     try
                     {
-                        // Writes over the file it just read; the content is already held in
-                        // memory.
-                        writer = new XmlTextWriter(@"\windows\" + cprFileName + "_" + width + "x" + height + ".cpr", System.Text.Encoding.ASCII);
+                        // Builds the new content in memory and writes over the file it just read
+                        // only once the content is complete.
+                        writer = new XmlTextWriter(rebuilt);
 
-                        // Rebuilds only the first node as root, with its inner XML followed by the
-                        // layout; an XML declaration as the first node would break this shape.
-                        if ( reader.Read() )
+                        // Rebuilds the root element, with its attributes and its inner XML followed
+                        // by the layout; a declaration, comments or white space before it are
+                        // skipped.
+                        if ( reader.MoveToContent() == XmlNodeType.Element )
                         {
                             writer.WriteStartElement(reader.Name);
+                            writer.WriteAttributes(reader, false);
                             String rawOuterXML = reader.ReadInnerXml();
                             writer.WriteRaw(rawOuterXML);
                             writer.WriteRaw(layout);
                             writer.WriteEndElement();
+                            writer.Flush();
+                            File.WriteAllText(dst, rebuilt.ToString(), System.Text.Encoding.ASCII);
                         }
 
                     }
