@@ -240,7 +240,8 @@ namespace TitaniumAlloy
                                 // that folder (Substring throws) or a missing Start entry
                                 // (rkeyshortcut null) leaves shortcutProcessed false, and only
                                 // this slot's icon is cleared below.
-                                rkeyshortcut = Registry.LocalMachine.OpenSubKey(@"Security\Shell\StartInfo\Start\" + app.FilePath.Substring(programsDirectory.Length + 1));
+                                string relativePath = app.FilePath.Substring(programsDirectory.Length + 1);
+                                rkeyshortcut = Registry.LocalMachine.OpenSubKey(@"Security\Shell\StartInfo\Start\" + relativePath);
 
                                 string icon = (string)rkeyshortcut.GetValue("Icon");
                                 if (icon != null)
@@ -257,7 +258,7 @@ namespace TitaniumAlloy
                                     // Extracted icons are named after the shortcut's path within the
                                     // Programs folder, so shortcuts of the same name in different
                                     // folders keep their own PNG.
-                                    icon = Path.Combine(iconsDirectory, Path.ChangeExtension(app.FilePath.Substring(programsDirectory.Length + 1).Replace(Path.DirectorySeparatorChar, '_'), ".png"));
+                                    icon = Path.Combine(iconsDirectory, Path.ChangeExtension(relativePath.Replace(Path.DirectorySeparatorChar, '_'), ".png"));
                                     SaveShortcutIcon(app.FilePath, icon);
                                     rkeyio.SetValue("ProgramIcon" + (i % 4 + 1), icon);
                                     shortcutProcessed = true;
