@@ -220,7 +220,7 @@ namespace TitaniumAlloy
                             {
                                 PanelItem panelItem = new PanelItem(
                                     panelName,  // panel name is same as dll name for these
-                                    Common.KnowPanelFriendlyNames[i],
+                                    Common.KnownPanelFriendlyNames[i],
                                     itemCounter,
                                     new Guid(Common.RegistryPluginGUID),
                                     Common.TitaniumKeyPath + "\\" + panelName,

@@ -308,7 +308,7 @@ namespace TitaniumAlloy
         /// This returns the same array object every time, so any changes a caller makes to it are
         /// seen by all other users.
         /// </summary>
-        public static string[] KnowPanelFriendlyNames
+        public static string[] KnownPanelFriendlyNames
         {
             get { return knownPanelFriendlyNames; }
         }

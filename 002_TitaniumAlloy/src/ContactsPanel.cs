@@ -281,21 +281,21 @@ namespace TitaniumAlloy
 		/// </summary>
 		protected override unsafe void UpdateDataSource()
 		{
-			string strExeFile =
+			string baseDirectory =
 				Path.GetDirectoryName(
 					Assembly.GetExecutingAssembly().Location);
 			string contactImagePath = GetContactImage();
 			// Files are numbered from 0 (contact0.png), while registry keys are numbered from 1
 			// (Page1).
 			string contactImagePathPattern = Path.Combine(Path.Combine(
-				strExeFile,
+				baseDirectory,
 				name),
 				"contact{0}.png");
 			base.UpdateDataSource();
 			// The default image's size is the canvas that every contact picture is fitted into.
 			Bitmap contactImage = new Bitmap(contactImagePath);
 			Directory.CreateDirectory(Path.Combine(
-				strExeFile,
+				baseDirectory,
 				name));
 			for (int i = 0; i < pages.Count; i++)
 			{
@@ -443,7 +443,7 @@ namespace TitaniumAlloy
 		protected override void InitializeLayouts()
 		{
 			base.InitializeLayouts();
-			string strExeFile = Path.GetDirectoryName(
+			string baseDirectory = Path.GetDirectoryName(
 				Assembly.GetExecutingAssembly().Location);
 			// Layout slots 0 to 9 come from CPR\TAContacts{i}.cpr next to the assembly. A missing
 			// file keeps whatever base.InitializeLayouts set for that slot.
@@ -452,14 +452,14 @@ namespace TitaniumAlloy
 				i++)
 			{
 				if (File.Exists(Path.Combine(
-					strExeFile,
+					baseDirectory,
 					"CPR" + Path.DirectorySeparatorChar + "TAContacts" + i + ".cpr")))
 				{
 					StreamReader sr = null;
 					try
 					{
 						sr = new StreamReader(Path.Combine(
-							strExeFile,
+							baseDirectory,
 							"CPR" + Path.DirectorySeparatorChar +
 							"TAContacts" + i + ".cpr"));
 						layouts[i] = sr.ReadToEnd();

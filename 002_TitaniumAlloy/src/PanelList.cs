@@ -185,7 +185,7 @@ namespace TitaniumAlloy
 
                 int topItemPosition = -(this.DrawingPos % this.ItemHeight);
                 int topItemIndex = this.DrawingPos / this.ItemHeight;
-                int drawColunt = this.DrawCount;
+                int drawCount = this.DrawCount;
 
                 // The selected row's top edge is measured from the first visible row. Example:
                 // ItemHeight 42, SelectedIndex 5, topItemIndex 2 puts the edge at 126, so a finger
@@ -259,10 +259,10 @@ namespace TitaniumAlloy
                 // -16, partly above the control.
                 int topItemPosition = -(this.DrawingPos % this.ItemHeight);
                 int topItemIndex = this.DrawingPos / this.ItemHeight;
-                int drawColunt = this.DrawCount;
+                int drawCount = this.DrawCount;
                 // One extra row is drawn when the top row is cut off, so the bottom edge is filled
                 // as well.
-                int lastItemIndex = topItemIndex + drawColunt + ((0 == topItemPosition) ? 0 : 1);
+                int lastItemIndex = topItemIndex + drawCount + ((0 == topItemPosition) ? 0 : 1);
 
 				for (int i = topItemIndex; i <= lastItemIndex; i++)
 				{

@@ -457,8 +457,8 @@ namespace TitaniumAlloyPlugin
                         {
                             writer.WriteStartElement(reader.Name);
                             writer.WriteAttributes(reader, false);
-                            String rawOuterXML = reader.ReadInnerXml();
-                            writer.WriteRaw(rawOuterXML);
+                            String rawInnerXML = reader.ReadInnerXml();
+                            writer.WriteRaw(rawInnerXML);
                             writer.WriteRaw(layout);
                             writer.WriteEndElement();
                             writer.Flush();
