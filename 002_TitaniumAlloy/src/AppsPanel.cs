@@ -22,8 +22,8 @@ namespace TitaniumAlloy
         /// </summary>
         private const int MAX_PROGRAMS = 8;
         /// <summary>
-        /// Slots per favourites page; the slot index within a page is derived as i % 4 + 1, so
-        /// changing this alone breaks the ProgramURL/ProgramIcon numbering.
+        /// Slots per favourites or recent-apps page; program i takes slot i % PROGRAMS_PER_PAGE + 1
+        /// of its page, which numbers its ProgramURL and ProgramIcon values.
         /// </summary>
         private const int PROGRAMS_PER_PAGE = 4;
 
@@ -230,7 +230,7 @@ namespace TitaniumAlloy
                         if (i < pages.Count)
                         {
                             AppsPanelPage app = (AppsPanelPage)pages[i];
-                            rkeyio.SetValue("ProgramURL" + (i % 4 + 1), app.FilePath);
+                            rkeyio.SetValue("ProgramURL" + (i % PROGRAMS_PER_PAGE + 1), app.FilePath);
                             RegistryKey rkeyshortcut = null;
                             bool shortcutProcessed = false;
                             try
@@ -247,7 +247,7 @@ namespace TitaniumAlloy
                                 if (icon != null)
                                 {
                                     // Apps that make use of a .ico file get processed this way
-                                    rkeyio.SetValue("ProgramIcon" + (i % 4 + 1), icon);
+                                    rkeyio.SetValue("ProgramIcon" + (i % PROGRAMS_PER_PAGE + 1), icon);
                                     shortcutProcessed = true;
                                 }
                                 else
@@ -260,7 +260,7 @@ namespace TitaniumAlloy
                                     // folders keep their own PNG.
                                     icon = Path.Combine(iconsDirectory, Path.ChangeExtension(relativePath.Replace(Path.DirectorySeparatorChar, '_'), ".png"));
                                     SaveShortcutIcon(app.FilePath, icon);
-                                    rkeyio.SetValue("ProgramIcon" + (i % 4 + 1), icon);
+                                    rkeyio.SetValue("ProgramIcon" + (i % PROGRAMS_PER_PAGE + 1), icon);
                                     shortcutProcessed = true;
                                 }
                             }
@@ -274,12 +274,12 @@ namespace TitaniumAlloy
 
                             // Clears an old icon value when no icon could be set for this slot.
                             if (!shortcutProcessed)
-                                rkeyio.DeleteValue("ProgramIcon" + (i % 4 + 1), false);
+                                rkeyio.DeleteValue("ProgramIcon" + (i % PROGRAMS_PER_PAGE + 1), false);
                         }
                         else
                         {
-                            rkeyio.DeleteValue("ProgramURL" + (i % 4 + 1), false);
-                            rkeyio.DeleteValue("ProgramIcon" + (i % 4 + 1), false);
+                            rkeyio.DeleteValue("ProgramURL" + (i % PROGRAMS_PER_PAGE + 1), false);
+                            rkeyio.DeleteValue("ProgramIcon" + (i % PROGRAMS_PER_PAGE + 1), false);
                         }
                     }
                     finally
@@ -305,12 +305,12 @@ namespace TitaniumAlloy
                 }
 
                 // Create the sections for TARecentApps
-                for (int i = 0; i < MAX_PROGRAMS; i += 4)
+                for (int i = 0; i < MAX_PROGRAMS; i += PROGRAMS_PER_PAGE)
                 {
                     rkeyio = null;
                     try
                     {
-                        int currentPage = i / 4 + 1;
+                        int currentPage = i / PROGRAMS_PER_PAGE + 1;
                         rkeyio = rkey.CreateSubKey("RecentAppsPage" + currentPage);
                         rkeyio.SetValue(Common.ActionURL, Path.Combine(sysDirectory, @"TALaunchHelper.exe") + ";" + (currentPage - 1) + " Software\\Microsoft\\CHome\\" + name + "\\RecentAppsPage" + currentPage);
                         //  FavAppsPage: Switch to favAppsPage
@@ -368,7 +368,7 @@ namespace TitaniumAlloy
             base.InitializeLayouts();
 
             string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < (int)Resolution.Count; i++)
             {
                 if (File.Exists(Path.Combine(baseDirectory, "CPR" + Path.DirectorySeparatorChar + "TAApps" + i.ToString() + ".cpr")))
                 {

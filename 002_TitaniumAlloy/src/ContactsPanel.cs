@@ -22,8 +22,8 @@ namespace TitaniumAlloy
 		/// Create an instance of the contacts panel.
 		/// </summary>
 		public ContactsPanel()
-			: base(Common.TitaniumAlloyPluginNames[1],
-				Common.TitaniumAlloyPluginFriendlyNames[1])
+			: base(Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Contacts],
+				Common.TitaniumAlloyPluginFriendlyNames[(int)PluginsIndex.Contacts])
 		{
 		}
 
@@ -59,7 +59,7 @@ namespace TitaniumAlloy
 				// added so far.
 				rk = Registry.LocalMachine.CreateSubKey(
 					Common.TitaniumKeyPath +
-					"\\" + Common.TitaniumAlloyPluginNames[1]);
+					"\\" + Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Contacts]);
 				string items = (string)rk.GetValue(Common.Pages);
 				foreach (string item in items.Split(new char[] { ';' }))
 				{
@@ -448,7 +448,7 @@ namespace TitaniumAlloy
 			// Layout slots 0 to 9 come from CPR\TAContacts{i}.cpr next to the assembly. A missing
 			// file keeps whatever base.InitializeLayouts set for that slot.
 			for (int i = 0;
-				i < 10;
+				i < (int)Resolution.Count;
 				i++)
 			{
 				if (File.Exists(Path.Combine(

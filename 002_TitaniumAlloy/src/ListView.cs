@@ -42,7 +42,7 @@ namespace TitaniumAlloy
         public ListView()
         {
             fontStyle = FontStyle.Regular;
-            textFont = new Font("Tahoma", 12f, fontStyle);
+            textFont = new Font("Tahoma", TEXT_SIZE, fontStyle);
             textHeight = OwnerDrawnList.DPIScaleY(25);
             BACK_BRUSH = new SolidBrush(base.BackColor);
             imageRect = new Rectangle(0, 0, Images.ImageSize.Width, Images.ImageSize.Height);

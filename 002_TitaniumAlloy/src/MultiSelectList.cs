@@ -29,7 +29,7 @@ namespace TitaniumAlloy
         public MultiSelectList()
         {
             fontStyle = FontStyle.Regular;
-            textFont = new Font("Tahoma", 12, fontStyle);
+            textFont = new Font("Tahoma", TEXT_SIZE, fontStyle);
             textHeight = DPIScaleY(25);
             BACK_BRUSH = new SolidBrush(this.BackColor);
             imageRect = new Rectangle(0, 0, Images.ImageSize.Width, Images.ImageSize.Height);

@@ -23,8 +23,6 @@ namespace TitaniumAlloy
         [DllImport("aygshell.dll")]
         private static extern int SHOnPluginDataChange(ref Guid pclsidPlugin);
 
-        private const int LogPixelsY = 90;
-
         /// <summary>
         /// Holds the XML the list was loaded from. Save edits only the Order attribute of this
         /// document, so it must hold parseable XML by then or LoadXml throws.
@@ -81,7 +79,7 @@ namespace TitaniumAlloy
 
             // The icon set is chosen from the vertical DPI. Exactly 96 and exactly 192 get their
             // own sets, and any other value falls back to the 128 set.
-            if ( Common.GetDeviceCaps(IntPtr.Zero, LogPixelsY) == 96 )
+            if ( Common.GetDeviceCaps(IntPtr.Zero, Common.LOGPIXELSY) == Common.STANDARD_DPI )
             {
                 panelList.DeleteIcon = Resources.Delete_96;
                 panelList.DeleteHighlightIcon = Resources.DeleteHighlight_96;
@@ -89,7 +87,7 @@ namespace TitaniumAlloy
                 panelList.HomePanelIcon = Resources.HomePlugin_96;
                 panelList.HomeHighlightIcon = Resources.HomeHighlight_96;
             }
-            else if( Common.GetDeviceCaps( IntPtr.Zero, LogPixelsY ) == 192 )
+            else if( Common.GetDeviceCaps( IntPtr.Zero, Common.LOGPIXELSY ) == 192 )
             {
                 panelList.DeleteIcon = Resources.Delete_192;
                 panelList.DeleteHighlightIcon = Resources.DeleteHighlight_192;

@@ -319,7 +319,7 @@ namespace TitaniumAlloy
             {
                 // These two message numbers must match nOwnerAnimateMessage and
                 // nAnimateStatusMessage set in ReinitScrollBar.
-                InitTouchRouting(Handle, MsgWnd.Hwnd, 0x400, 0x401);
+                InitTouchRouting(Handle, MsgWnd.Hwnd, MsgInterceptWindow.WM_OWNERANIMATE, MsgInterceptWindow.WM_STATUSMSG);
                 ReinitScrollBar();
             }
         }
@@ -534,8 +534,8 @@ namespace TitaniumAlloy
             agi.dwFlags = WAGIF_OWNERANIMATE | WAGIF_VSCROLLABLE;
             agi.bVerticalExtent = 100;
             agi.nItemHeight = (UInt32)ItemHeight;
-            agi.nOwnerAnimateMessage = 0x400;
-            agi.nAnimateStatusMessage = 0x401;
+            agi.nOwnerAnimateMessage = MsgInterceptWindow.WM_OWNERANIMATE;
+            agi.nAnimateStatusMessage = MsgInterceptWindow.WM_STATUSMSG;
 
             SetWindowAutoGesture(Handle, ref agi);
 

@@ -557,10 +557,10 @@ namespace TitaniumAlloy
                 autoGestureInfo.bVerticalExtent = 100;
                 autoGestureInfo.nItemHeight = (uint)this.ItemHeight;
                 // Set custom messages so we can provide our own animation
-                autoGestureInfo.nOwnerAnimateMessage = 1024; 
-                // 1024 is WM_USER, the start of the message range a window may define for itself.
-                // Both messages fall in it.
-                autoGestureInfo.nAnimateStatusMessage = 1025;
+                autoGestureInfo.nOwnerAnimateMessage = MsgInterceptWindow.WM_OWNERANIMATE;
+                // WM_OWNERANIMATE is WM_USER, the start of the message range a window may define
+                // for itself. Both messages fall in it.
+                autoGestureInfo.nAnimateStatusMessage = MsgInterceptWindow.WM_STATUSMSG;
 
                 // With pan and scroll ignored, dragging a carried row does not also scroll the
                 // list.
@@ -928,7 +928,7 @@ namespace TitaniumAlloy
 
                 try
                 {
-                    pageKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[0] + "\\SearchProviders");
+                    pageKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Search] + "\\SearchProviders");
 
                     if (true == this.createNew)
                     {

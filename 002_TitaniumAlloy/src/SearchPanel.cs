@@ -22,7 +22,7 @@ namespace TitaniumAlloy
 
 
         public SearchPanel()
-            : base(Common.TitaniumAlloyPluginNames[0], Common.TitaniumAlloyPluginFriendlyNames[0])
+            : base(Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Search], Common.TitaniumAlloyPluginFriendlyNames[(int)PluginsIndex.Search])
         {
         }
 
@@ -43,7 +43,7 @@ namespace TitaniumAlloy
             RegistryKey pageKey = null;
             try
             {
-                pageKey = Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[0]);
+                pageKey = Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Search]);
                 string pageNames = (string)pageKey.GetValue(Common.Pages);
 
                 string[] pageNamesArray = pageNames.Split(new char[] { ';' });
@@ -121,7 +121,7 @@ namespace TitaniumAlloy
             string imageName;
             // Only a GetDeviceCaps result of exactly 96 selects the smaller image; any other value
             // picks the 192 one.
-            if (Common.GetDeviceCaps(IntPtr.Zero, 90) == 96)
+            if (Common.GetDeviceCaps(IntPtr.Zero, Common.LOGPIXELSY) == Common.STANDARD_DPI)
             {
                 imageName = ("Search_96.png");
             }
@@ -206,7 +206,7 @@ namespace TitaniumAlloy
             base.InitializeLayouts();
 
             string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < (int)Resolution.Count; i++)
             {
                 if (File.Exists(Path.Combine(path, "CPR" + Path.DirectorySeparatorChar + "TASearch" + i + ".cpr")))
                 {

@@ -138,12 +138,12 @@ namespace TitaniumAlloy
             appsList.SetFavorite(Guid.NewGuid());
 
             // choose the delete icons by the vertical DPI (LOGPIXELSY)
-            if (Common.GetDeviceCaps(IntPtr.Zero, 90) == 96)
+            if (Common.GetDeviceCaps(IntPtr.Zero, Common.LOGPIXELSY) == Common.STANDARD_DPI)
             {
                 appsList.DeleteIcon = Resources.Delete_96;
                 appsList.DeleteHighlightIcon = Resources.DeleteHighlight_96;
             }
-            else if (Common.GetDeviceCaps(IntPtr.Zero, 90) == 192)
+            else if (Common.GetDeviceCaps(IntPtr.Zero, Common.LOGPIXELSY) == 192)
             {
                 appsList.DeleteIcon = Resources.Delete_192;
                 appsList.DeleteHighlightIcon = Resources.DeleteHighlight_192;

@@ -141,8 +141,8 @@ namespace TitaniumAlloy
 
             // The returned value is compared only with 96 and 192. Any other value uses the
             // 128-sized delete icons.
-            int dpi = Common.GetDeviceCaps(IntPtr.Zero, 90);
-            if (dpi == 96)
+            int dpi = Common.GetDeviceCaps(IntPtr.Zero, Common.LOGPIXELSY);
+            if (dpi == Common.STANDARD_DPI)
             {
                 this.contactsList.DeleteIcon = Resources.Delete_96;
                 this.contactsList.DeleteHighlightIcon = Resources.DeleteHighlight_96;

@@ -30,9 +30,6 @@ namespace TitaniumAlloy
         private System.Windows.Forms.MenuItem menuItem6;
         private System.Windows.Forms.MenuItem menuItem7;
 
-        // GetDeviceCaps index for logical pixels per inch (vertical)
-        private const int LogPixelsY = 90;
-
         // Search Providers
         private string[] searchProviderNames;
         private string[] searchProviderURLs;
@@ -190,12 +187,12 @@ namespace TitaniumAlloy
 
             // Choose the delete icons by vertical DPI: 96 and 192 get their own images, and every
             // other value falls back to the 128 set.
-            if (Common.GetDeviceCaps(System.IntPtr.Zero, LogPixelsY) == 96)
+            if (Common.GetDeviceCaps(System.IntPtr.Zero, Common.LOGPIXELSY) == Common.STANDARD_DPI)
             {
                 this.panelList1.DeleteIcon = Resources.Delete_96;
                 this.panelList1.DeleteHighlightIcon = Resources.DeleteHighlight_96;
             }
-            else if (Common.GetDeviceCaps(System.IntPtr.Zero, LogPixelsY) == 192)
+            else if (Common.GetDeviceCaps(System.IntPtr.Zero, Common.LOGPIXELSY) == 192)
             {
                 this.panelList1.DeleteIcon = Resources.Delete_192;
                 this.panelList1.DeleteHighlightIcon = Resources.DeleteHighlight_192;
@@ -255,7 +252,7 @@ namespace TitaniumAlloy
             RegistryKey subkey = null;
             try
             {
-                subkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[0] + "\\SearchProviders");
+                subkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Search] + "\\SearchProviders");
                 this.searchProviderNames = subkey.GetValueNames();
                 this.searchProviderURLs = new string[this.searchProviderNames.Length];
                 for (int i = 0; i < this.searchProviderNames.Length; i++)
@@ -450,7 +447,7 @@ namespace TitaniumAlloy
                 RegistryKey subkey = null;
                 try
                 {
-                    subkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[0] + "\\SearchProviders");
+                    subkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(Common.TitaniumKeyPath + "\\" + Common.TitaniumAlloyPluginNames[(int)PluginsIndex.Search] + "\\SearchProviders");
                     // With false as the second argument, a missing value raises no exception.
                     // Other registry failures are ignored, and the item is still removed from the
                     // list.

@@ -413,7 +413,7 @@ namespace TitaniumAlloy
             base.InitializeLayouts();
 
             string baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < (int)Resolution.Count; i++)
             {
 
                 if (File.Exists(Path.Combine(baseDirectory, "CPR" + Path.DirectorySeparatorChar + "TAWeather" + i.ToString() + ".cpr")))
