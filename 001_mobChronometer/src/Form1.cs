@@ -96,7 +96,7 @@ namespace mobChronometer
                 Calculate_time1();
                 btReset1.Enabled = true;
                 // Index 0 keeps the newest stopped time at the top of the trace list.
-                f2.lstBox.Items.Insert(0, "T1: " + lblTimerhh1.Text.ToString() + lblTimermm1.Text.ToString() + lblTimerss1.Text.ToString() + lblTimercc1.Text.ToString());
+                f2.lstBox.Items.Insert(0, "T1: " + lblTimerhh1.Text + lblTimermm1.Text + lblTimerss1.Text + lblTimercc1.Text);
                 btReset1.Image = imageList1.Images[0];
             }
         }
@@ -119,7 +119,7 @@ namespace mobChronometer
                 timer2.Enabled = false;
                 Calculate_time2();
                 btReset2.Enabled = true;
-                f2.lstBox.Items.Insert(0, "T2: " + lblTimerhh2.Text.ToString() + lblTimermm2.Text.ToString() + lblTimerss2.Text.ToString() + lblTimercc2.Text.ToString());
+                f2.lstBox.Items.Insert(0, "T2: " + lblTimerhh2.Text + lblTimermm2.Text + lblTimerss2.Text + lblTimercc2.Text);
                 btReset2.Image = imageList1.Images[0];
             }
         }

@@ -445,7 +445,6 @@ namespace TitaniumAlloy
             //Create a RECT struct to store the rectangle bound
             //of the string. 
             Common.RECT rectDraw = new Common.RECT();
-            rectDraw = new Common.RECT();
             rectDraw.left = rect.Left;
             rectDraw.right = rect.Right;
             rectDraw.bottom = rect.Bottom;

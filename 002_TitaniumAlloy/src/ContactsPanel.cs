@@ -300,7 +300,6 @@ namespace TitaniumAlloy
 			for (int i = 0; i < pages.Count; i++)
 			{
 				RegistryKey rk = null;
-				StreamWriter sw = null;
 				try
 				{
 					ContactsPanelPage page = (ContactsPanelPage)pages[i];
@@ -378,7 +377,7 @@ namespace TitaniumAlloy
 						// margins 0 and the picture 255.
 						for (int y = 0; y < bmpdt.Height; y++)
 						{
-							byte* row = (byte*)(((byte*)bmpdt.Scan0) + (y * bmpdt.Stride));
+							byte* row = ((byte*)bmpdt.Scan0) + (y * bmpdt.Stride);
 							for (int x = 0; x < bmpdt.Width; x++)
 							{
 								row[(x * 4) + 3] = 255;
@@ -387,7 +386,7 @@ namespace TitaniumAlloy
 						// Black up.
 						for (int y = 0; y < dest2.Y; y++)
 						{
-							byte* row = (byte*)(((byte*)bmpdt.Scan0) + (y * bmpdt.Stride));
+							byte* row = ((byte*)bmpdt.Scan0) + (y * bmpdt.Stride);
 							for (int x = 0; x < bmpdt.Width; x++)
 							{
 								row[(x * 4) + 3] = 0;
@@ -396,7 +395,7 @@ namespace TitaniumAlloy
 						// Black down.
 						for (int y = dest2.Y + dest2.Height; y < bmpdt.Height; y++)
 						{
-							byte* row = (byte*)(((byte*)bmpdt.Scan0) + (y * bmpdt.Stride));
+							byte* row = ((byte*)bmpdt.Scan0) + (y * bmpdt.Stride);
 							for (int x = 0; x < bmpdt.Width; x++)
 							{
 								row[(x * 4) + 3] = 0;
@@ -405,7 +404,7 @@ namespace TitaniumAlloy
 						// Black left and black right.
 						for (int y = 0; y < bmpdt.Height; y++)
 						{
-							byte* row = (byte*)(((byte*)bmpdt.Scan0) + (y * bmpdt.Stride));
+							byte* row = ((byte*)bmpdt.Scan0) + (y * bmpdt.Stride);
 							for (int x = 0; x < dest2.X; x++)
 							{
 								row[(x * 4) + 3] = 0;
@@ -431,7 +430,6 @@ namespace TitaniumAlloy
 				finally
 				{
 					if (rk != null) rk.Close();
-					if (sw != null) sw.Close();
 				}
 			}
 			contactImage.Dispose();

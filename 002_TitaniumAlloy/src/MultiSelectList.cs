@@ -127,7 +127,7 @@ namespace TitaniumAlloy
                             textH2 = ItemHeight - (ytext2 - y);
                         }
 
-                        g.DrawString(item.Name, textFont, textBrush, new RectangleF(2 * IMG_W, textY, (float)textWidth, (float)textH2));
+                        g.DrawString(item.Name, textFont, textBrush, new RectangleF(2 * IMG_W, textY, textWidth, textH2));
 
                         y += ItemHeight;
                     }

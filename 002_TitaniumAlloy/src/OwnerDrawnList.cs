@@ -356,7 +356,7 @@ namespace TitaniumAlloy
 
                     // The low word holds the scroll code. For thumb codes, the high word holds the
                     // position.
-                    switch ((int)(IntPtr)e.Msg.WParam & 0xffff)
+                    switch ((int)e.Msg.WParam & 0xffff)
                     {
                         case SB_LINEUP:
                             {
@@ -382,7 +382,7 @@ namespace TitaniumAlloy
                         case SB_THUMBTRACK:
                             {
                                 // Only 16 bits of position are available here.
-                                pos = ((int)(IntPtr)e.Msg.WParam) >> 16;
+                                pos = ((int)e.Msg.WParam) >> 16;
                                 break;
                             }
                         case SB_TOP:
@@ -409,7 +409,7 @@ namespace TitaniumAlloy
         {
 
             // LParam carries the animation status. Any other value leaves inAnimation as it was.
-            switch ((int)(IntPtr)e.Msg.LParam)
+            switch ((int)e.Msg.LParam)
             {
                 case WAG_STATUS_ANIMATION_START:
                 case WAG_STATUS_ANIMATION_CHANGE:

@@ -183,9 +183,7 @@ namespace TitaniumAlloy
                 this.mouseX = x;
                 this.mouseY = y;
 
-                int topItemPosition = -(this.DrawingPos % this.ItemHeight);
                 int topItemIndex = this.DrawingPos / this.ItemHeight;
-                int drawCount = this.DrawCount;
 
                 // The selected row's top edge is measured from the first visible row. Example:
                 // ItemHeight 42, SelectedIndex 5, topItemIndex 2 puts the edge at 126, so a finger
@@ -279,7 +277,7 @@ namespace TitaniumAlloy
 						break;
 					}
 
-					ListItem item = (ListItem)this.Items[i];
+					ListItem item = this.Items[i];
                     
 					if (i == this.SelectedIndex)
 					{
@@ -410,7 +408,6 @@ namespace TitaniumAlloy
                         // edge, leaving room for both icons. Example: width 480, IMG_W 32 gives
                         // text from x 64, 352 wide.
                         int txtX = 0;
-                        int imgCenter = this.ItemHeight / 2;
                         int txtY = topItemPosition + this.ItemHeight / 2 - this.textHeight / 2;
                         int txtHeight = 0;
 
@@ -424,7 +421,6 @@ namespace TitaniumAlloy
                        }
 
                         txtX = 2 * IMG_W;
-                        txtY = txtY;
                         // The rectangle runs from the text's top down to the bottom of the row.
                         txtHeight = this.ItemHeight - (txtY - topItemPosition);
 
@@ -444,7 +440,7 @@ namespace TitaniumAlloy
 
 					// Move mode is only entered with a row selected, so SelectedIndex is expected
 					// to be a valid index here.
-					ListItem item = (ListItem)this.Items[this.SelectedIndex];
+					ListItem item = this.Items[this.SelectedIndex];
                     
 					if (OwnerDrawnList.ThemePrimitiveExists(THEMEPRIMITIVETYPE.ThemePrimitive_ListView_Selector))
                     {
@@ -471,7 +467,6 @@ namespace TitaniumAlloy
                     // The carried row shows no icons, so its text runs to the right edge: two icon
                     // widths are removed, and those are the left indent.
                     int txtX = 0;
-                    int imgCenter = this.ItemHeight / 2;
                     int txtY = yPosition + this.ItemHeight / 2 - this.textHeight / 2;
                     int txtHeight = 0;
                     
@@ -483,7 +478,6 @@ namespace TitaniumAlloy
                    }
 
                     txtX = 2 * IMG_W;
-                    txtY = txtY;
                     txtHeight = this.ItemHeight - (txtY - yPosition);
 
                     // Draw the text.

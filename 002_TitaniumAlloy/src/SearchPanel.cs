@@ -164,7 +164,6 @@ namespace TitaniumAlloy
             for (int i = 0; i < this.pages.Count; i++)
             {
                 RegistryKey pageKey = null;
-                StreamWriter sw = null;
 
                 try
                 {
@@ -188,10 +187,6 @@ namespace TitaniumAlloy
                     if (pageKey != null)
                     {
                         pageKey.Close();
-                    }
-                    if (sw != null)
-                    {
-                        sw.Close();
                     }
                 }
             }

@@ -83,7 +83,7 @@ namespace TitaniumAlloy
                             // index 1.
                             for (int i = 0; i < appsList.Items.Count; i++)
                             {
-                                if (((PanelItem)appsList.Items[i]).Name.CompareTo(appName) > 0)
+                                if (appsList.Items[i].Name.CompareTo(appName) > 0)
                                 {
                                     appsList.Items.Insert(i, new PanelItem(file, appName, 0, Guid.Empty, "", ""));
                                     inserted = true;
