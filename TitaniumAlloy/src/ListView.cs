@@ -66,7 +66,7 @@ namespace TitaniumAlloy
 
             SelectedIndex = index;
 
-            if (mouseDown && index > -1 && index < Items.Count)
+            if (mouseDown && index > -1)
             {
                 OnItemActivate(EventArgs.Empty);
             }
